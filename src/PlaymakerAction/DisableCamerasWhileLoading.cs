@@ -1,0 +1,37 @@
+namespace SOLRETOR.PlaymakerAction
+{
+    using UnityEngine;
+    using HutongGames.PlayMaker;
+
+    [ActionCategory("SOLRETOR")]
+    [Tooltip("Disables all cameras except LoadingCamera on enter, re-enabled on exit")]
+    public class DisableCamerasWhileLoading : FsmStateAction
+    {
+        Camera [] allCameras;
+
+        public override void OnEnter()
+        {
+            // The cameras are captured once on enter; cameras created during loading are not
+            // touched.
+            allCameras = Object.FindObjectsOfType<Camera>() as Camera[];
+
+            foreach (Camera c in allCameras)
+            {
+                if (c.tag != "Loading screen panel")
+                {
+                    c.enabled = false;
+                }
+            }            
+        }
+
+        public override void OnExit()
+        {
+            foreach (Camera c in allCameras)
+            {
+                // Every captured camera is enabled on exit, including ones that were disabled
+                // before loading began.
+                c.enabled = true;
+            }
+        }
+    }
+}

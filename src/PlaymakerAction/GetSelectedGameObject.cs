@@ -1,0 +1,37 @@
+using HutongGames.PlayMaker;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace SOLRETOR.PlaymakerAction
+{
+    [ActionCategory("SOLRETOR")]
+    [Tooltip("...")]
+    public class GetSelectedGameObject : FsmStateAction
+    {
+        [UIHint(UIHint.Variable)]
+        public FsmGameObject storeSelectedGO;
+        public bool everyFrame;
+        
+        public override void OnEnter()
+        {
+            DoIt();
+            
+            if (!everyFrame)
+                Finish();
+        }
+        
+        public override void OnUpdate()
+        {
+            DoIt();
+        }
+
+        void DoIt()
+        {
+            // Without an EventSystem the stored value is left as it was. Otherwise it becomes null
+            // when nothing is selected.
+            EventSystem es = EventSystem.current;
+            if (es != null)
+               storeSelectedGO.Value = EventSystem.current.currentSelectedGameObject;
+        }
+    }
+}

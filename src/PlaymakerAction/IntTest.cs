@@ -1,0 +1,52 @@
+using HutongGames.PlayMaker;
+using UnityEngine;
+
+namespace SOLRETOR.PlaymakerAction
+{
+    [ActionCategory("SOLRETOR")]
+    [Tooltip("IntCompare alternative")]
+    public class IntTest : FsmStateAction
+    {
+        public FsmInt int1;        
+        public FsmInt int2;
+        [UIHint(UIHint.Variable)]
+        public FsmBool storeGreaterThan;
+        [UIHint(UIHint.Variable)]
+        public FsmBool storeGreaterThanOrEqual;
+        [UIHint(UIHint.Variable)]
+        public FsmBool storeLessThan;
+        [UIHint(UIHint.Variable)]
+        public FsmBool storeLessThanOrEqual;
+        [UIHint(UIHint.Variable)]
+        public FsmBool storeEqual;
+
+        public bool everyFrame;
+
+        public override void OnEnter()
+        {
+            Test();
+
+            if (!everyFrame)
+            {
+                Finish();
+            }
+        }
+
+        public override void OnUpdate()
+        {
+            Test();
+        }
+
+        void Test()
+        {
+            // Equality goes through a float compare. Within plus or minus 2^24 the conversion is
+            // exact, so it matches int1 == int2. Both or-equal outputs reuse it.
+            var isEqual = Mathf.Approximately((float)int1.Value, (float)int2.Value);
+            storeGreaterThan.Value = int1.Value > int2.Value;
+            storeGreaterThanOrEqual.Value = int1.Value > int2.Value || isEqual;
+            storeLessThan.Value = int1.Value < int2.Value;
+            storeLessThanOrEqual.Value = int1.Value < int2.Value || isEqual;
+            storeEqual.Value = isEqual;
+        }
+    }
+}

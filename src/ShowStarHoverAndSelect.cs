@@ -1,0 +1,28 @@
+using UnityEngine;
+
+namespace SOLRETOR {
+[RequireComponent(typeof(Selectable))]
+[RequireComponent(typeof(Hoverable))]
+public class ShowStarHoverAndSelect : MonoBehaviourExtended {
+	public GameObject selectedVisualizer;
+
+	Selectable Selectable {
+		get { return GetCachedComponent<Selectable>(thorough:true); }
+	}
+	Hoverable Hoverable {
+		get { return GetCachedComponent<Hoverable>(thorough:true); }
+	}
+
+	void Start() {
+		selectedVisualizer.SetActive(false);
+	}
+
+	void Update() {
+		bool outlineIsVisible = Selectable.selected || Hoverable.dragAndUIAwareHover;
+		// SetActive runs only on change.
+		if (selectedVisualizer.activeSelf!=outlineIsVisible) {
+			selectedVisualizer.SetActive(outlineIsVisible);
+		}
+	}
+}
+}

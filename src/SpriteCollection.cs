@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SOLRETOR
+{
+	public class SpriteCollection : MonoBehaviour
+	{
+		public Sprite[] sprites;
+	}
+}
