@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using HutongGames.PlayMaker;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 
 namespace SOLRETOR
@@ -175,7 +176,7 @@ namespace SOLRETOR
 			});
 			if (m == null) { return false; }
 			// The instance is parented under the container before being registered in its storage.
-			GameObject go = Instantiate.DoInstantiate(prefab.gameObject, m.transform);
+			GameObject go = SOLRETOR.Instantiate.DoInstantiate(prefab.gameObject, m.transform);
 			m.Storage.AddToStorage (go);
 			return true;
 		}

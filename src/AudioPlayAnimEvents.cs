@@ -15,12 +15,12 @@ namespace SOLRETOR
 
         private AudioSource AudioSource
         {
-            get { return GetCachedComponent<AudioSource>(mustExist: true); }
+            get { return GetCachedComponent<AudioSource>(isStatic: true); }
         }
 
         private Animator Animator
         {
-            get { return GetCachedComponent<Animator>(mustExist: true); }
+            get { return GetCachedComponent<Animator>(isStatic: true); }
         }
 
         ////////////////////////////////////////////////////////////////////////

@@ -45,7 +45,7 @@ namespace SOLRETOR
 
         private Fire Fire
         {
-            get { return GetCachedComponent<Fire>(mustExist: true); }
+            get { return GetCachedComponent<Fire>(isStatic: true); }
         }
 
         ////////////////////////////////////////////////////////////////////////

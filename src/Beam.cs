@@ -76,11 +76,11 @@ namespace SOLRETOR
                 Vector2 toTargetDir = toTarget.normalized;
                 float toTargetMag = toTarget.magnitude;
 
-                // Results of ModuleHit and above also count as hits, so this relies on the order
+                // Results of CritHitDoubleDamage and above also count as hits, so this relies on the order
                 // of the DecidedResult values.
                 if (decidedResult == SOLRETOR.PlaymakerAction.DecidedResult.Hit || 
                     decidedResult == SOLRETOR.PlaymakerAction.DecidedResult.HullHit ||
-                    decidedResult >= PlaymakerAction.DecidedResult.ModuleHit)
+                    decidedResult >= PlaymakerAction.DecidedResult.CritHitDoubleDamage)
                 {
                     Transform targetObjectOrAncestor = target.transform;
                     if (decidedResult == SOLRETOR.PlaymakerAction.DecidedResult.HullHit)

@@ -9,7 +9,7 @@ namespace SOLRETOR
 
         private ModuleData Module
         {
-            get { return GetCachedComponent<ModuleData>(mustExist: true); }
+            get { return GetCachedComponent<ModuleData>(isStatic: true); }
         }
 
         public int ActualAccuracyPercent

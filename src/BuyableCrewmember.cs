@@ -23,7 +23,7 @@ namespace SOLRETOR
 
         private Crewmember CachedCrewmember
         {
-            get { return GetCachedComponent<Crewmember>(mustExist: true); }
+            get { return GetCachedComponent<Crewmember>(isStatic: true); }
         }
 
 
@@ -97,7 +97,7 @@ namespace SOLRETOR
             // The FSM reads the shop from this global variable, so it is set before the event is
             // sent.
             HutongGames.PlayMaker.FsmVariables.GlobalVariables.GetFsmGameObject("cmd target GO").Value = shop.gameObject;
-            PlayMakerFSM fsm = GetCachedComponent<PlayMakerFSM>(mustExist: true);
+            PlayMakerFSM fsm = GetCachedComponent<PlayMakerFSM>(isStatic: true);
             if (fsm != null)
             {
                 fsm.SendEvent("assign to store");
@@ -126,7 +126,7 @@ namespace SOLRETOR
             // Without a move-to target the FSM gets no "assign to ship" event.
             if (moveToTarget != null)
             {
-                PlayMakerFSM fsm = GetCachedComponent<PlayMakerFSM>(mustExist: true);
+                PlayMakerFSM fsm = GetCachedComponent<PlayMakerFSM>(isStatic: true);
                 if (fsm != null)
                 {
                     HutongGames.PlayMaker.FsmGameObject var = fsm.FsmVariables.FindFsmGameObject("initial move to target");

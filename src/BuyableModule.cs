@@ -25,7 +25,7 @@ namespace SOLRETOR
 
         private ModuleData Module
         {
-            get { return GetCachedComponent<ModuleData>(mustExist: true); }
+            get { return GetCachedComponent<ModuleData>(isStatic: true); }
         }
 
         public override Sprite GridSprite
@@ -75,13 +75,13 @@ namespace SOLRETOR
 
         public override void AssignToStore(SOLRETOR.Space.Shop shop)
         {
-            GetCachedComponent<Ownership>(mustExist: true).SetOwner(Ownership.Owner.None);
+            GetCachedComponent<Ownership>(isStatic: true).SetOwner(Ownership.Owner.None);
             transform.SetParent(shop.buyableModulesContainer.transform);
 
             // Packs the module into its stored state before the FSM is told of the store.
             Module.PackForStoring();
 
-            PlayMakerFSM fsm = GetCachedComponent<PlayMakerFSM>(mustExist: true);
+            PlayMakerFSM fsm = GetCachedComponent<PlayMakerFSM>(isStatic: true);
             if (fsm != null)
             {
                 // The global variable is set before the event so the FSM reads this shop.
@@ -95,10 +95,10 @@ namespace SOLRETOR
 
         public override void AssignToShip(Ship ship)
         {
-            GetCachedComponent<Ownership>(mustExist: true).SetOwner(ship.Ownership.GetOwner());
+            GetCachedComponent<Ownership>(isStatic: true).SetOwner(ship.Ownership.GetOwner());
             transform.parent = ship.transform;
 
-            PlayMakerFSM fsm = GetCachedComponent<PlayMakerFSM>(mustExist: true);
+            PlayMakerFSM fsm = GetCachedComponent<PlayMakerFSM>(isStatic: true);
             if (fsm != null)
             {
                 HutongGames.PlayMaker.FsmVariables.GlobalVariables.GetFsmGameObject("cmd target GO").Value = ship.gameObject;

@@ -1,4 +1,3 @@
-using SOLRETOR.CrewUI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using QuickGraph;
+using QuikGraph;
 
 namespace SOLRETOR
 {

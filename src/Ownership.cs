@@ -10,6 +10,7 @@ namespace SOLRETOR
             Inherit,
             Me,
             Enemy,
+            Any, // a wildcard for PerFrameCache lookups; nothing is owned by it
         }
 
         [SerializeField]

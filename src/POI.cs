@@ -1,4 +1,4 @@
-using QuickGraph;
+using QuikGraph;
 using SOLRETOR.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;

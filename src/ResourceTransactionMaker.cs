@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using SOLRETOR.Space;
-using Ownership;
+using static SOLRETOR.Ownership;
 
 namespace SOLRETOR {
 

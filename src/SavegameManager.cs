@@ -163,7 +163,7 @@ public class SavegameManager : MonoBehaviour
 				Debug.LogWarning("Savegame has key \""+path+"\" where prefab \""+prefabName+"\" should be instantiated, but no such prefab can be found from "+pf);
 				continue;
 			}
-			GameObject instantiatedGo = Instantiate.DoInstantiate(prefab, parent);
+			GameObject instantiatedGo = SOLRETOR.Instantiate.DoInstantiate(prefab, parent);
 			instantiatedGo.name = name; //remove "(Clone)"
 			//Outcome: GO is before scene's init-functions are called
 			

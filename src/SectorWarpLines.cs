@@ -1,9 +1,8 @@
 using SOLRETOR.Space;
 using System.Collections.Generic;
 using System.Linq;
-using QuickGraph;
+using QuikGraph;
 using UnityEngine;
-using Vexe.Runtime.Extensions;
 
 namespace SOLRETOR
 {

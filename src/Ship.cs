@@ -255,10 +255,10 @@ namespace SOLRETOR
     }
 
     /// <summary>
-    /// T is never used. With no matches, or only negative values, the result is 0 because max
+    /// With no matches, or only negative values, the result is 0 because max
     /// starts there.
     /// </summary>
-    public static int Max<T>(System.Predicate<ModuleData> predicate, Func<ModuleData, int> getFunc)
+    public static int Max(System.Predicate<ModuleData> predicate, Func<ModuleData, int> getFunc)
     {
       var arr = PerFrameCache.FindModules(predicate);
       var max = 0;

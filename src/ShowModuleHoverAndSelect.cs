@@ -16,16 +16,16 @@ public class ShowModuleHoverAndSelect : MonoBehaviourExtended {
 	IList<SpriteRenderer> interiorSpriteRenderers;
 
 	Selectable Selectable {
-		get { return GetCachedComponent<Selectable>(thorough:true); }
+		get { return GetCachedComponent<Selectable>(isStatic:true); }
 	}
 	Hoverable Hoverable {
-		get { return GetCachedComponent<Hoverable>(thorough:true); }
+		get { return GetCachedComponent<Hoverable>(isStatic:true); }
 	}
 	Ownership Ownership {
-		get { return GetCachedComponent<Ownership>(thorough:true); }
+		get { return GetCachedComponent<Ownership>(isStatic:true); }
 	}
 	ModuleData Module {
-		get { return GetCachedComponent<ModuleData>(thorough:true); }
+		get { return GetCachedComponent<ModuleData>(isStatic:true); }
 	}
 	Ship Ship {
 		get { return GetCachedComponentInParent<Ship>(); }

@@ -8,10 +8,10 @@ public class ShowModuleSlotHoverAndSelect : MonoBehaviourExtended {
 	IList<SpriteRenderer> interiorSpriteRenderers;
 
 	Selectable Selectable {
-		get { return GetCachedComponent<Selectable>(thorough:true); }
+		get { return GetCachedComponent<Selectable>(isStatic:true); }
 	}
 	Hoverable Hoverable {
-		get { return GetCachedComponent<Hoverable>(thorough:true); }
+		get { return GetCachedComponent<Hoverable>(isStatic:true); }
 	}
 
 	void Awake() {

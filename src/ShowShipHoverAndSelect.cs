@@ -13,13 +13,13 @@ public class ShowShipHoverAndSelect : MonoBehaviourExtended {
 	IList<Selectable> shipSelectables;
 
 	Selectable Selectable {
-		get { return GetCachedComponent<Selectable>(thorough:true); }
+		get { return GetCachedComponent<Selectable>(isStatic:true); }
 	}
 	Hoverable Hoverable {
-		get { return GetCachedComponent<Hoverable>(thorough:true); }
+		get { return GetCachedComponent<Hoverable>(isStatic:true); }
 	}
 	Ownership Ownership {
-		get { return GetCachedComponent<Ownership>(thorough:true); }
+		get { return GetCachedComponent<Ownership>(isStatic:true); }
 	}
 
 	void Awake() {

@@ -7,10 +7,10 @@ public class ShowStarHoverAndSelect : MonoBehaviourExtended {
 	public GameObject selectedVisualizer;
 
 	Selectable Selectable {
-		get { return GetCachedComponent<Selectable>(thorough:true); }
+		get { return GetCachedComponent<Selectable>(isStatic:true); }
 	}
 	Hoverable Hoverable {
-		get { return GetCachedComponent<Hoverable>(thorough:true); }
+		get { return GetCachedComponent<Hoverable>(isStatic:true); }
 	}
 
 	void Start() {

@@ -16,7 +16,7 @@ public class SortingLayers : MonoBehaviourExtended {
 	[ContextMenu("Apply")]
 	void Apply() {
 		// With no Renderer this does nothing.
-		var r = GetCachedComponent<Renderer>(thorough:true);
+		var r = GetCachedComponent<Renderer>(isStatic:true);
 		if (r != null) {
 			r.sortingLayerName = sortingLayer;
 			r.sortingOrder = sortingOrder;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using R = SOLRETOR.SOLRETOR_JSON_Reader_Assets;
 using UnityEngine.EventSystems;
 using SOLRETOR.UI;
 

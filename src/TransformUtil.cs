@@ -9,7 +9,7 @@ namespace SOLRETOR
 		/// Walks from t up through its parents and returns the first component of type T, or null
 		/// when none is found.
 		/// </summary>
-		public static T FindUpwards<T>(Transform t) where T : Component
+		public static T FindUpwards<T>(this Transform t) where T : Component
 		{
 			if (t == null)
 			{
@@ -25,7 +25,7 @@ namespace SOLRETOR
 			return FindUpwards<T>(t.parent);
 		}
 
-		public static T FindUpwards<T>(Transform t, System.Predicate<T> p) where T : Component
+		public static T FindUpwards<T>(this Transform t, System.Predicate<T> p) where T : Component
 		{
 			if (t == null)
 			{

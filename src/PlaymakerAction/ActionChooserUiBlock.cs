@@ -1,10 +1,10 @@
 using HutongGames.PlayMaker;
-using SOLRETOR.UI.UISkin;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using Cursor = SOLRETOR.UI.UISkin.Cursor;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

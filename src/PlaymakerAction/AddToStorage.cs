@@ -1,6 +1,7 @@
 using HutongGames.PlayMaker;
 using UnityEngine;
 using HutongGames.PlayMaker.Actions;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

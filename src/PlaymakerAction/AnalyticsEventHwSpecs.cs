@@ -2,6 +2,7 @@ using HutongGames.PlayMaker;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Analytics;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

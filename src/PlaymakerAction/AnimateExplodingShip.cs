@@ -1,8 +1,8 @@
-using ES2Types;
 using HutongGames.PlayMaker;
 using System;
 using System.Linq;
 using UnityEngine;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction {
 	[ActionCategory("SOLRETOR")]

@@ -1,6 +1,7 @@
 using HutongGames.PlayMaker;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction {
 

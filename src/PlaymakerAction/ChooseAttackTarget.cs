@@ -47,7 +47,7 @@ public class ChooseAttackTarget : HutongGames.PlayMaker.FsmStateAction
 
         Ownership.Owner myOwnerType = myOwnership.GetOwner();
         // Every owner other than Me is treated as Other's enemy being Me, and Me's enemy is Other.
-        Ownership.Owner enemyOwnerType = (myOwnerType == Ownership.Owner.Me ? Ownership.Owner.Other : Ownership.Owner.Me);
+        Ownership.Owner enemyOwnerType = (myOwnerType == Ownership.Owner.Me ? Ownership.Owner.Enemy : Ownership.Owner.Me);
 
         Transform goTransform = go.transform;
 

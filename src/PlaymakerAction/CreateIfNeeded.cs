@@ -1,6 +1,6 @@
 using HutongGames.PlayMaker;
-using SOLRETOR.QTable;
 using UnityEngine;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 
 namespace SOLRETOR.PlaymakerAction {

@@ -1,9 +1,9 @@
-using QuickGraph;
+using QuikGraph;
 using HutongGames.PlayMaker;
 using SOLRETOR.Space;
 using UnityEngine;
 using System.Collections.Generic;
-using SOLRETOR.QTable;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction {
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using HutongGames.PlayMaker;
 using SOLRETOR;
-using SOLRETOR.Items;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction {
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using HutongGames.PlayMaker;
-using SOLRETOR.UI.UISkin;
+using Cursor = SOLRETOR.UI.UISkin.Cursor;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

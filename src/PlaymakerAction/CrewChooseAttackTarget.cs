@@ -2,6 +2,7 @@ using UnityEngine;
 using HutongGames.PlayMaker;
 using System;
 using System.Collections.Generic;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

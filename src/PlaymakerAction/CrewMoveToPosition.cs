@@ -1,6 +1,7 @@
 using UnityEngine;
 using HutongGames.PlayMaker;
 using System.Collections.Generic;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

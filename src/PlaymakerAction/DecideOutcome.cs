@@ -3,6 +3,7 @@ namespace SOLRETOR.PlaymakerAction
     using System;
     using UnityEngine;
     using HutongGames.PlayMaker;
+    using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
     [ActionCategory("SOLRETOR")]
     [Tooltip("Instantiates projectile or beam prefabs at barrel tips. Sets Projectile or Beam component target value")]
     public class DecideOutcome : FsmStateAction

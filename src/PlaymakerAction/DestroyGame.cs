@@ -4,6 +4,7 @@ namespace SOLRETOR.PlaymakerAction
     using HutongGames.PlayMaker;
     using HutongGames.PlayMaker.Actions;
     using SOLRETOR.UI;
+    using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
     [ActionCategory("SOLRETOR")]
     [Tooltip("Destroyes current game player is playing (TODO it's not complete right now)")]

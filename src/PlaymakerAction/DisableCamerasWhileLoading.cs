@@ -2,6 +2,7 @@ namespace SOLRETOR.PlaymakerAction
 {
     using UnityEngine;
     using HutongGames.PlayMaker;
+    using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
     [ActionCategory("SOLRETOR")]
     [Tooltip("Disables all cameras except LoadingCamera on enter, re-enabled on exit")]

@@ -2,6 +2,7 @@ namespace SOLRETOR.PlaymakerAction
 {
     using UnityEngine;
     using HutongGames.PlayMaker;
+    using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
     [ActionCategory("SOLRETOR")]
     [Tooltip("Assuming it's a weapon, apply damage to target enemy fighter")]

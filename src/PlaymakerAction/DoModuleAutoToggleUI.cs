@@ -3,6 +3,7 @@ namespace SOLRETOR.PlaymakerAction
     using UnityEngine;
     using UnityEngine.UI;
     using HutongGames.PlayMaker;
+    using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
     [ActionCategory("SOLRETOR")]
     [Tooltip("...")]

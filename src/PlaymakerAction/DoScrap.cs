@@ -2,6 +2,7 @@ namespace SOLRETOR.PlaymakerAction
 {
     using UnityEngine;
     using HutongGames.PlayMaker;
+    using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
     [ActionCategory("SOLRETOR")]
     [Tooltip("Scraps module into resources")]
@@ -33,7 +34,7 @@ namespace SOLRETOR.PlaymakerAction
 
 			// Without ModuleData or a resource owner nothing is credited, yet the object is still
 			// destroyed and success is sent.
-			if ((null != md) && (Ownership.Owner.NotSet != resourcesGoTo)) {
+			if ((null != md) && (Ownership.Owner.None != resourcesGoTo)) {
                 // let's find player data
                 PlayerData playerData = PerFrameCache.FindPlayerData(resourcesGoTo);
                 if (null == playerData)

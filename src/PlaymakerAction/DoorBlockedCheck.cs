@@ -2,6 +2,7 @@ namespace SOLRETOR.PlaymakerAction
 {
     using UnityEngine;
     using HutongGames.PlayMaker;
+    using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
     [ActionCategory("SOLRETOR")]
     [Tooltip("Use to check if door can be closed or not. It works only with non-wide doors for now")]

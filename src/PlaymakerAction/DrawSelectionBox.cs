@@ -3,6 +3,7 @@ namespace SOLRETOR.PlaymakerAction
     using UnityEngine;
     using HutongGames.PlayMaker;
     using SOLRETOR.UI;
+    using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
     [ActionCategory("SOLRETOR")]
     [Tooltip("...")]

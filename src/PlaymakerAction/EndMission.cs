@@ -2,6 +2,7 @@ namespace SOLRETOR.PlaymakerAction
 {
     using UnityEngine;
     using HutongGames.PlayMaker;
+    using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
     [ActionCategory("SOLRETOR")]
     [Tooltip("Call to end the mission")]

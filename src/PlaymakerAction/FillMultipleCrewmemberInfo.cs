@@ -2,6 +2,7 @@ using HutongGames.PlayMaker;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

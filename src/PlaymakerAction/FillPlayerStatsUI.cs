@@ -6,6 +6,7 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 using System.Linq;
 using UnityEngine.UI;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

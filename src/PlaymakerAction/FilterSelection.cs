@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

@@ -1,5 +1,6 @@
 using HutongGames.PlayMaker;
 using UnityEngine;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {
@@ -46,7 +47,7 @@ namespace SOLRETOR.PlaymakerAction
 
 			// Null crew entries are always excluded; the owner test applies only when
 			// filterByOwner is set.
-			var l = PerFrameCache.FindCrewmembers(c => (c != null && (!filterByOwner.Value || c.Ownership.GetOwner() == (Ownership.Owner)owner.Value)));
+			var l = (System.Collections.Generic.List<Crewmember>)PerFrameCache.FindCrewmembers(c => (c != null && (!filterByOwner.Value || c.Ownership.GetOwner() == (Ownership.Owner)owner.Value)));
 			store.Values = l.ConvertAll(c => c.gameObject).ToArray();
 		}
 	}

@@ -1,6 +1,7 @@
 using HutongGames.PlayMaker;
 using System.Collections.Generic;
 using UnityEngine;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

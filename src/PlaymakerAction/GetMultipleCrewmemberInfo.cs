@@ -2,6 +2,7 @@ using HutongGames.PlayMaker;
 using UnityEngine.UI;
 using System;
 using UnityEngine;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

@@ -1,6 +1,7 @@
 using HutongGames.PlayMaker;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

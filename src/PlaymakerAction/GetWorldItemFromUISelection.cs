@@ -2,6 +2,7 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {   

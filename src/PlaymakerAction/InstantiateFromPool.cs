@@ -2,6 +2,7 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using UnityEngine;
 using System;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {    

@@ -1,6 +1,7 @@
 using System;
 using HutongGames.PlayMaker;
 using UnityEngine;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {
@@ -46,7 +47,7 @@ public class MoveModule : FsmStateAction
 
         // targetSlot may be any child inside a slot. The slot root tagged object higher up decides
         // the actual target.
-        Transform root = targetSlotGO.transform.FindUpwards(t => t.tag == "Module slot root");
+        Transform root = targetSlotGO.transform.FindUpwards<Transform>(t => t.tag == "Module slot root");
         if (root != null)
         {
             ModuleSlotRoot slotRoot = root.GetComponent<ModuleSlotRoot>();
@@ -64,7 +65,7 @@ public class MoveModule : FsmStateAction
                 }
 
                 // If we're moving module from storage push currently stored module into storage
-                Transform sourceGo = go.transform.FindUpwards(t => t.tag == "Module" && t.GetComponent<ModuleData>().type == ModuleData.Type.StorageContainer);
+                Transform sourceGo = go.transform.FindUpwards<Transform>(t => t.tag == "Module" && t.GetComponent<ModuleData>().type == ModuleData.Type.StorageContainer);
                 if (sourceGo != null)
                 {
                     StorageModule storage = sourceGo.GetComponent<StorageModule>();
@@ -76,7 +77,7 @@ public class MoveModule : FsmStateAction
                 else
                 {
                     // Do a simple slot swap if moving from slot to slot
-                    Transform source = go.transform.FindUpwards(t => t.tag == "Module slot root");
+                    Transform source = go.transform.FindUpwards<Transform>(t => t.tag == "Module slot root");
                     if (source != null)
                     {
                         ModuleSlotRoot sourceRoot = source.GetComponent<ModuleSlotRoot>();

@@ -1,5 +1,6 @@
 using HutongGames.PlayMaker;
 using UnityEngine;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

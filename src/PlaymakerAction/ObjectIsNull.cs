@@ -1,6 +1,7 @@
 using System;
 using HutongGames.PlayMaker;
 using UnityEngine;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 
 namespace SOLRETOR.PlaymakerAction

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using HutongGames.PlayMaker;
 using SOLRETOR.UI;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

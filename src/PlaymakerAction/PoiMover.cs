@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using HutongGames.PlayMaker;
 using SOLRETOR.Space;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using HutongGames.PlayMaker;
 using SOLRETOR.UI;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

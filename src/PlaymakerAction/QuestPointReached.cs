@@ -1,6 +1,7 @@
 using UnityEngine;
 using HutongGames.PlayMaker;
 using SOLRETOR.Space;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

@@ -1,6 +1,7 @@
 using HutongGames.PlayMaker;
 using SOLRETOR.UI;
 using UnityEngine;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

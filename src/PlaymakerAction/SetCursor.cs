@@ -2,6 +2,7 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 
 using SOLRETOR.UI;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

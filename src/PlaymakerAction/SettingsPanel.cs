@@ -3,6 +3,7 @@ using SOLRETOR.UI;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction {
 	[ActionCategory("SOLRETOR")]

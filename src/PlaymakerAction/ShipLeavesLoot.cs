@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using UnityEngine;
 using Random = UnityEngine.Random;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction {
 	[ActionCategory("SOLRETOR")]
@@ -59,9 +60,9 @@ namespace SOLRETOR.PlaymakerAction {
 			// ship loot values are still added.
 			if (moduleCounts.Length > 0) {
 				modules = PerFrameCache.FindModules(m => {
-					// A type of NotSet, or a null filter, means all types are allowed. Storage
+					// A type of None, or a null filter, means all types are allowed. Storage
 					// containers are never looted as modules.
-					var typeOk = filterModulesByType == null || ((ModuleData.Type)filterModulesByType.Value) == ModuleData.Type.NotSet || m.type == (ModuleData.Type?)filterModulesByType.Value;
+					var typeOk = filterModulesByType == null || ((ModuleData.Type)filterModulesByType.Value) == ModuleData.Type.None || m.type == (ModuleData.Type?)filterModulesByType.Value;
 					if (typeOk == false) return false;
 					
 					if (m.type == ModuleData.Type.StorageContainer) return false;

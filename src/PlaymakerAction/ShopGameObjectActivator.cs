@@ -1,6 +1,7 @@
 using UnityEngine.UI;
 using HutongGames.PlayMaker;
 using UnityEngine;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {
@@ -106,7 +107,7 @@ namespace SOLRETOR.PlaymakerAction
       if (go == null)
         return;
 
-      var selectable = go.GetComponent<Selectable>();
+      var selectable = go.GetComponent<UnityEngine.UI.Selectable>();
       if (selectable != null)
       {
         if (selectable.interactable != show)

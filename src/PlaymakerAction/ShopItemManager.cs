@@ -4,6 +4,7 @@ using HutongGames.PlayMaker.Actions;
 using SOLRETOR.UI;
 using UnityEngine;
 using UnityEngine.UI;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction
 {

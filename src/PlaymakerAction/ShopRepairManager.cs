@@ -1,8 +1,9 @@
 using HutongGames.PlayMaker;
-using Ownership;
+using static SOLRETOR.Ownership;
 using SOLRETOR.Space;
 using UnityEngine;
 using UnityEngine.UI;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction {
     [ActionCategory("SOLRETOR")]

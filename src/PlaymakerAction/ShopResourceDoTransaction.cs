@@ -1,7 +1,8 @@
 using HutongGames.PlayMaker;
-using Ownership;
+using static SOLRETOR.Ownership;
 using SOLRETOR.Space;
 using UnityEngine;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction {
     [ActionCategory("SOLRETOR")]

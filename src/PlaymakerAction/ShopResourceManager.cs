@@ -4,6 +4,7 @@ using SOLRETOR.UI;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction {
 	[ActionCategory("SOLRETOR")]
@@ -145,7 +146,7 @@ namespace SOLRETOR.PlaymakerAction {
 		
 		private void DoIt(bool firstTime)
 		{
-			var go = Fsm.GetOwnerDefaultTarget(shop);
+			var go = Fsm.GetOwnerDefaultTarget(this.shop);
 			var shop = go != null 
 				? go.GetComponent<Shop>() 
 				: null;
@@ -291,7 +292,7 @@ namespace SOLRETOR.PlaymakerAction {
 				break;
 			}
 			
-			return string.Format(new SOLRETOR.UI.PluralFormatProvider(), 
+			return string.Format(new SOLRETOR.PluralFormatProvider(), 
 			                     "{0} {1} {2}\nfor {3} credits", 
 			                     buy ? "Buy" : "Sell",
 			                     transactionAmount, 

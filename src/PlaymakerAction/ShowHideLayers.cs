@@ -1,5 +1,4 @@
 using HutongGames.PlayMaker;
-using SOLRETOR.VisibilityLayering;
 
 namespace SOLRETOR.PlaymakerAction {
 	[ActionCategory("SOLRETOR")]

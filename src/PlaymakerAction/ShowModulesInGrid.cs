@@ -1,7 +1,7 @@
 using HutongGames.PlayMaker;
-using SOLRETOR.VisibilityLayering;
 using UnityEngine;
 using UnityEngine.UI;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 namespace SOLRETOR.PlaymakerAction {
 	[ActionCategory("SOLRETOR")]

@@ -1,11 +1,11 @@
 using System;
 using HutongGames.PlayMaker;
-using Ownership;
-using QuickGraph;
+using static SOLRETOR.Ownership;
+using QuikGraph;
 using SOLRETOR.Space;
 using UnityEngine;
 using UnityEngine.UI;
-using EdTup = Utility.EdgeTuple<UnityEngine.GameObject>;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 
 namespace SOLRETOR.PlaymakerAction

@@ -1,4 +1,3 @@
-using ES2Types;
 using HutongGames.PlayMaker;
 using System.Collections.Generic;
 

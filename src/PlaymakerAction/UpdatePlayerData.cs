@@ -3,6 +3,7 @@ namespace SOLRETOR.PlaymakerAction
     using System;
     using HutongGames.PlayMaker;
     using UnityEngine;
+    using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
     [ActionCategory("SOLRETOR")]
     [Tooltip("Use this to add or take away resources and stats")]

@@ -2,6 +2,7 @@ namespace SOLRETOR.PlaymakerAction
 {
     using HutongGames.PlayMaker;
     using UnityEngine;
+    using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
     [ActionCategory("SOLRETOR")]
     [Tooltip("Updates GO scale that contains radar visuals and collider. Uses PlayerData, player ship position and WorldRules")]

@@ -2,6 +2,7 @@ namespace SOLRETOR.PlaymakerAction
 {
     using HutongGames.PlayMaker;
     using UnityEngine;
+    using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
     [ActionCategory("SOLRETOR")]
     [Tooltip("Counts from one value to another with given duration. When done an event is fired. Counting value is stored in formatted string each frame")]

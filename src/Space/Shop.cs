@@ -100,10 +100,10 @@ namespace SOLRETOR.Space {
 				var numToTake = Random.Range(crewPoolTakeMin, crewPoolTakeMax + 1);
 
 				var spawnedCrew = P.InstantiateFromPool.DoIt(
-					go: null,
-					pool: crewPool,
-					possibleInstances: System.Array.ConvertAll<Crewmember, GameObject>(crew, c => c.gameObject),
-					takeHowMany: (numToTake > 0) ? numToTake : crew.Length,
+					resourceFolder: null,
+					prefabPoolPrefab: crewPool,
+					prefabPool: System.Array.ConvertAll<Crewmember, GameObject>(crew, c => c.gameObject),
+					count: (numToTake > 0) ? numToTake : crew.Length,
 					allowDuplicates: crewPoolAllowDuplicates
 				);
 
@@ -131,10 +131,10 @@ namespace SOLRETOR.Space {
 				var numToTake = Random.Range(modulePoolTakeMin, modulePoolTakeMax + 1);
 
 				var spawnedModules = P.InstantiateFromPool.DoIt(
-					go: null,
-					pool: modulePool,
-					possibleInstances: System.Array.ConvertAll<ModuleData, GameObject>(modules, m => m.gameObject),
-					takeHowMany: (numToTake > 0) ? numToTake : modules.Length,
+					resourceFolder: null,
+					prefabPoolPrefab: modulePool,
+					prefabPool: System.Array.ConvertAll<ModuleData, GameObject>(modules, m => m.gameObject),
+					count: (numToTake > 0) ? numToTake : modules.Length,
 					allowDuplicates: modulePoolAllowDuplicates
 				);
 

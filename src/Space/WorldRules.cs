@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Linq;
-using QuickGraph;
+using QuikGraph;
 using System.Collections.Generic;
-using R = SOLRETOR.SOLRETOR_JSON_Reader_Assets;
 
 namespace SOLRETOR.Space {
 

@@ -4,6 +4,8 @@ using UnityEngine.UI;
 
 namespace SOLRETOR.UI
 {
+    using Selectable = UnityEngine.UI.Selectable;
+
     public class ButtonSfx : MonoBehaviourExtended, IPointerEnterHandler, IPointerClickHandler
     {
         ////////////////////////////////////////////////////////////////////////
@@ -20,7 +22,7 @@ namespace SOLRETOR.UI
 
         private Selectable Selectable
         {
-            get { return GetCachedComponent<Selectable>(mustExist: true); }
+            get { return GetCachedComponent<Selectable>(isStatic: true); }
         }
 
 

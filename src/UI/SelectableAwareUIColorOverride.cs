@@ -13,7 +13,7 @@ namespace SOLRETOR.UI
 		// This assumes that Selectable is on the same or parent game objects
 
 		private MaskableGraphic Graphic { get { return this.GetCachedComponent<MaskableGraphic>(true); } }
-		private Selectable Selectable { get { return this.GetCachedComponentInParent<Selectable>(true); } }
+		private UnityEngine.UI.Selectable Selectable { get { return this.GetCachedComponentInParent<UnityEngine.UI.Selectable>(true); } }
 
 		private Color lastUiColor;
 		private bool lastNotDimmed;

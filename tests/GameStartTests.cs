@@ -1,0 +1,30 @@
+// Job 1, game start: the first scene's machine runs GameStartupCode.
+using SOLRETOR.PlaymakerAction;
+using StandIns;
+using UnityEngine;
+using Xunit;
+
+namespace SOLRETOR.Tests {
+	public class GameStartTests : GameTest {
+		void Start(int w, int h, bool full) {
+			Host.SetScreen(w, h, full);
+			FsmBuilder.Add(new GameObject("Startup"), "Startup").State("Start", new GameStartupCode());
+			Host.Step(2);
+		}
+
+		[Fact]
+		public void SmallWindowIsRaisedKeepingFullscreen() {
+			Start(1024, 600, true);
+			Assert.Equal(1366, Screen.width);
+			Assert.Equal(768, Screen.height);
+			Assert.True(Screen.fullScreen);
+		}
+
+		[Fact]
+		public void WindowOf1360IsLeftAlone() {
+			Start(1360, 768, false);
+			Assert.Equal(1360, Screen.width);
+			Assert.False(Screen.fullScreen);
+		}
+	}
+}
