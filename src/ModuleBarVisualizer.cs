@@ -57,7 +57,7 @@ namespace SOLRETOR
                 case Stat.Health:
                     var maxHealth = module.MaxHealth;
                     // A zero maximum counts as full, which avoids dividing by zero.
-                    ratio = maxHealth == 0 ? 1 : module.Health / maxHealth;
+                    ratio = maxHealth == 0 ? 1 : (float)module.Health / maxHealth;
                 break;
                 case Stat.Readyness:
                     var readyPtsPerReload = module.ReadyPointsPerReload;

@@ -20,10 +20,12 @@ namespace SOLRETOR.Tests {
 			Assert.True(Screen.fullScreen);
 		}
 
-		[Fact]
-		public void WindowOf1360IsLeftAlone() {
-			Start(1360, 768, false);
-			Assert.Equal(1360, Screen.width);
+		[Theory]
+		[InlineData(1360, 768, 1360, 768)]
+		[InlineData(1600, 700, 1366, 768)]
+		public void OnlyANarrowOrLowWindowIsResized(int w, int h, int toW, int toH) {
+			Start(w, h, false);
+			Assert.Equal(new[] { toW, toH }, new[] { Screen.width, Screen.height });
 			Assert.False(Screen.fullScreen);
 		}
 	}

@@ -1,4 +1,4 @@
-// Base of the job tests: each test starts from an empty scene, a fresh persistent folder and frame 0.
+// Base of the job tests: each test starts from an empty scene and a fresh persistent folder.
 using System;
 using System.IO;
 using StandIns;

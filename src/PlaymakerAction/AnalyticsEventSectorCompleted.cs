@@ -27,7 +27,7 @@ namespace SOLRETOR.PlaymakerAction
             // Each counter is the change since the sector started: the current total minus the
             // value captured at the start of the sector.
             var battlesSurvived = res ? 0 : playerData.battlesSurvived - sectorStats.startBattlesSurvived;
-            var shipsDestroyed = res ? 0 : playerData.shipsDestroyed - sectorStats.startBattlesSurvived;
+            var shipsDestroyed = res ? 0 : playerData.shipsDestroyed - sectorStats.startShipsDestroyed;
             var modulesFound = res ? 0 : playerData.modulesFound - sectorStats.startModulesFound;
             var planetsVisited = res ? 0 : playerData.planetsVisited - sectorStats.startPlanetsVisited;
             var fatePoints = res ? 0 : playerData.RepPoints - sectorStats.startRepPoints;

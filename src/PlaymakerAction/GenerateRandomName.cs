@@ -35,13 +35,13 @@ namespace SOLRETOR.PlaymakerAction
 		//--------------------------------------------------------------
 		public static string Gen()
 		{
-			int firstIndex = Random.Range(0, gods.Length - 1);
+			int firstIndex = Random.Range(0, gods.Length);
 
 			int secondIndex;
 			// Different indices are required, but the list holds duplicate words, so both halves
 			// can still come from the same name.
 			do
-				secondIndex = Random.Range(0, gods.Length - 1);
+				secondIndex = Random.Range(0, gods.Length);
 			while (secondIndex == firstIndex);
 
 			// Each half is about half its name and always at least one character. For "Venus" the

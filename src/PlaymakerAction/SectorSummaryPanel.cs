@@ -45,7 +45,7 @@ namespace SOLRETOR.PlaymakerAction
 				// Each counter is the gain since the sector started, for example 7 now minus 4 at
 				// start shows 3. A missing player shows 0.
 				fsm.FsmVariables.GetFsmFloat ("battlesSurvivedFloat").Value = (player == null) ? 0 : player.battlesSurvived - stats.startBattlesSurvived;
-				fsm.FsmVariables.GetFsmFloat ("shipsDestroyedFloat").Value = (player == null) ? 0 : player.shipsDestroyed - stats.startBattlesSurvived;
+				fsm.FsmVariables.GetFsmFloat ("shipsDestroyedFloat").Value = (player == null) ? 0 : player.shipsDestroyed - stats.startShipsDestroyed;
 				fsm.FsmVariables.GetFsmFloat ("modulesFoundFloat").Value = (player == null) ? 0 : player.modulesFound - stats.startModulesFound;
 				fsm.FsmVariables.GetFsmFloat ("planetsVisitedFloat").Value = (player == null) ? 0 : player.planetsVisited - stats.startPlanetsVisited;
 

@@ -406,9 +406,7 @@ namespace SOLRETOR.PlaymakerAction
 			}
 			if (!string.IsNullOrEmpty(reason))
 			{
-				// Crew change reasons go into creditsChangeReasons, the same list the credits
-				// update uses.
-				pd.creditsChangeReasons.Add(reason);
+				pd.crewChangeReasons.Add(reason);
 			}
 			return true;
 		}

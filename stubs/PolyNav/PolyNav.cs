@@ -52,10 +52,12 @@ public class PolyNavAgent : MonoBehaviour {
 		return true;
 	}
 
-	// Halts where it is; the pending callback is dropped.
+	// Halts where it is and tells a pending callback false (once).
 	public void Stop() {
 		moving = false;
+		Action<bool> cb = callback;
 		callback = null;
+		if (cb != null) cb(false);
 	}
 
 	void Update() {
@@ -67,7 +69,8 @@ public class PolyNavAgent : MonoBehaviour {
 		transform.position = new Vector3(next.x, next.y, p.z);
 		if (Vector2.Distance(next, primeGoal) > StoppingDistance) return;
 		Action<bool> cb = callback;
-		Stop();
+		callback = null;
+		moving = false;
 		if (cb != null) cb(true);
 	}
 }

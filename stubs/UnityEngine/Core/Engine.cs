@@ -33,7 +33,8 @@ namespace UnityEngine {
 		}
 		internal static void Reset() {
 			deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
-			frameCount = 0;
+			// The engine's frame count never goes back: a reset is a new frame, so per-frame caches keyed on it refill.
+			frameCount++;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;
 		}

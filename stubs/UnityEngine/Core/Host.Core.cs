@@ -78,6 +78,8 @@ namespace StandIns {
 					if (t.owner) Call(t.owner, t.method); else timers.Remove(t);
 				}
 				Each(list, "LateUpdate");
+				// Rendering: each live camera's own components get OnPostRender.
+				Each(list.Where(go => go.components.Any(c => c is Camera && Live(c))).ToArray(), "OnPostRender");
 				Each(list, "OnGUI");
 				RunCoroutines(true);
 				var due = destroyQueue.Where(d => Time.time >= d.Value).ToList();
