@@ -7,9 +7,9 @@ public class MusicPlayer : MonoBehaviour
 	public AudioClip gameMusic;
 
 	/// <summary>
-	/// Starts unequal to inGame so the first Update starts a fade.
+	/// Starts unequal to the inGame that Update sets, so the first Update starts a fade.
 	/// </summary>
-	bool lastInGame = true;
+	bool lastInGame = false;
 	bool inGame = false;
 
 	bool isFading = false;

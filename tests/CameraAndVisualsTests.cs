@@ -146,6 +146,18 @@ namespace SOLRETOR.Tests {
 			Assert.Same(plain, cc.targetCamera);
 			Assert.True(plain.gameObject.activeSelf);
 			Assert.False(post.gameObject.activeSelf);
+
+			// The internal view bounds itself by the store's scene while the current POI is a store.
+			var iv = cc.gameObject.AddComponent<IntviewCamera>();
+			iv.intviewSceneCharacteristics = scene;
+			iv.storeSceneCharacteristics = Scene(10, 10);
+			var poi = FsmBuilder.Add(new GameObject("POI")).Variable(new FsmBool("is store"));
+			FsmBuilder.Global(new FsmGameObject("POI") { Value = poi.gameObject });
+			Host.Step();
+			Assert.Same(scene, cc.sceneCharacteristics);
+			poi.FsmVariables.GetFsmBool("is store").Value = true;
+			Host.Step();
+			Assert.Same(iv.storeSceneCharacteristics, cc.sceneCharacteristics);
 		}
 
 		[Fact]

@@ -120,7 +120,6 @@ namespace SOLRETOR.Tests {
 			Assert.Equal("Run", waiting.ActiveStateName);
 			Assert.False(UnlockPicture.IsUnlocked("Nebula"));
 			Assert.Equal("Done", Run(new UnlockPicture { unlockablePicture = a }).ActiveStateName);
-			Run(new UnlockPicture { unlockablePicture = a });
 			PlayMakerFSM gallery;
 			var grid = Gallery(out gallery, Picture("Locked"), a, b);
 			Assert.Equal(new[] { "Nebula", "Locked" }, Shown(grid));

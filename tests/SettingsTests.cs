@@ -1,8 +1,6 @@
 // Job 2, settings: the settings panel's machine runs SettingsPanel on a SettingsPanelUI; ApplySettings pushes Settings out.
-using System;
 using System.IO;
 using System.Reflection;
-using SOLRETOR;
 using SOLRETOR.PlaymakerAction;
 using SOLRETOR.UI;
 using StandIns;

@@ -1,4 +1,4 @@
-// Host API core: the scene list, the frame loop (Start, Update, coroutines, Invoke, LateUpdate, OnGUI, destroys), messages by reflection, reset.
+// Host API core: the scene list, the frame loop (Start, Update, coroutines, Invoke, LateUpdate, OnPostRender, OnGUI, destroys), messages by reflection, reset.
 using System;
 using System.Collections;
 using System.Collections.Generic;
