@@ -34,7 +34,7 @@ namespace SOLRETOR
 
         private int tilex;
         /// <summary>
-        /// Tile being worked on; Start puts it at the grid centre, e.g. a 10x6 grid gives (5,3).
+        /// Tile being worked on; Awake puts it at the grid centre, e.g. a 10x6 grid gives (5,3).
         /// </summary>
         private int tiley;
 
@@ -52,7 +52,8 @@ namespace SOLRETOR
         // methods
         ////////////////////////////////////////////////////////////////////////
 
-        private void Start()
+        // Awake, not Start: Start would run after Load and undo the loaded state.
+        private void Awake()
         {
             isExtinguishing = false;
             if (Fire != null)

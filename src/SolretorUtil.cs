@@ -10,8 +10,16 @@ namespace SOLRETOR {
 	public static class SolretorUtil {
 		/// <summary>Calls action(arg) on the next frame, e.g. Link after Load once the FSM has started.</summary>
 		public static void RunNextFrame<T>(this MonoBehaviour mb, Action<T> action, T arg) {
+			// An inactive object runs no coroutine (crew for hire is loaded inactive): a runner object waits instead.
+			if (!mb.gameObject.activeInHierarchy) {
+				if (runner == null) runner = new GameObject("RunNextFrame").AddComponent<NextFrameRunner>();
+				mb = runner;
+			}
 			mb.StartCoroutine(NextFrame(action, arg));
 		}
+
+		static NextFrameRunner runner;
+		class NextFrameRunner : MonoBehaviour { }
 
 		static IEnumerator NextFrame<T>(Action<T> action, T arg) {
 			yield return null;
