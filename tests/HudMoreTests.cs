@@ -389,5 +389,23 @@ namespace SOLRETOR.Tests {
 			Assert.Equal(60f, height());
 			Assert.Same(lists, IntViewListsPanelUI.Instance);
 		}
+
+		[Fact]
+		public void AnEnemyShipItemMinimizesToAnEvenHeightAndTakesOnItsColour() {
+			var item = W<EnemyFleetPanelUI_ShipItem>(null, "Ship item");
+			item.height = 143;
+			item.animDirection = -1;
+			item.color = Color.red;
+			Host.Step(30);
+			var rt = (RectTransform)item.transform;
+			Assert.Equal(143f, rt.rect.height);
+			Assert.Equal(0f, item.openness);
+			Assert.Equal(86f - 143f, ((RectTransform)item.localOffset.transform).offsetMax.y);
+			item.animDirection = 1;
+			Host.Step(30);
+			Assert.Equal(144f - 143f, ((RectTransform)item.localOffset.transform).offsetMax.y);
+			Assert.Equal(Color.red, item.healthBar.color);
+			Assert.Equal(Color.red, item.shipName.color);
+		}
 	}
 }
