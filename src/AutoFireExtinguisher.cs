@@ -52,7 +52,6 @@ namespace SOLRETOR
         // methods
         ////////////////////////////////////////////////////////////////////////
 
-        // Awake, not Start: Start would run after Load and undo the loaded state.
         private void Awake()
         {
             isExtinguishing = false;

@@ -46,7 +46,7 @@ public class ChooseAttackTarget : HutongGames.PlayMaker.FsmStateAction
         }
 
         Ownership.Owner myOwnerType = myOwnership.GetOwner();
-        // Every owner other than Me is treated as Other's enemy being Me, and Me's enemy is Other.
+        // Every owner other than Me is treated as Enemy's enemy being Me, and Me's enemy is Enemy.
         Ownership.Owner enemyOwnerType = (myOwnerType == Ownership.Owner.Me ? Ownership.Owner.Enemy : Ownership.Owner.Me);
 
         Transform goTransform = go.transform;
