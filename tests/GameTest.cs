@@ -1,6 +1,8 @@
-// Base of the job tests: each test starts from an empty scene and a fresh persistent folder.
+// Base of the job tests: each test starts as a new run would, with an empty scene, fresh statics and a fresh persistent folder.
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using StandIns;
 using Xunit;
 
@@ -11,7 +13,22 @@ namespace SOLRETOR.Tests {
 		protected GameTest() {
 			Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Host.PersistentDataPath);
+			NewRun();
+			UnityEngine.Random.InitState(1);
+		}
+
+		// What a new process starts with: no objects, and the game's statics back to their initial values
+		// (the engine reloads the scripts' domain). The persistent folder is kept.
+		protected static void NewRun() {
 			Host.Reset();
+			var types = typeof(SavegameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+				.OrderBy(t => !t.Name.StartsWith("<")); // the lambdas' holders first: other initializers use them
+			foreach (var t in types) {
+				foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsLiteral && (f.Attributes & FieldAttributes.HasFieldRVA) == 0)
+						f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+				if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
+			}
 		}
 
 		public void Dispose() {
