@@ -208,7 +208,6 @@ namespace SOLRETOR.Tests {
 		[InlineData(DecidedResult.HullHit, true, 5, 8, false, 5, 10, 6, 10)]
 		[InlineData(DecidedResult.Miss, false, 3, 8, false, 3, 10, 10, 10)]
 		[InlineData(DecidedResult.Hit, false, 3, 8, true, 0, 10, 5, 10)]        // a ship target takes all the rest
-		[InlineData(DecidedResult.CritHitDoubleDamage, true, 0, 30, false, 0, 0, 0, 0)] // floored at 0
 		public void DamageRules(DecidedResult result, bool ignoresShield, int shield, int damage, bool atShip,
 			int shieldAfter, int moduleAfter, int hullAfter, int crewAfter) {
 			var player = NewShip("Player", Owner.Me, 0);

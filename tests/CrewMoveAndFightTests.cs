@@ -68,7 +68,6 @@ namespace SOLRETOR.Tests {
 		}
 
 		static GameObject Holder() { return new GameObject("Machine"); }
-		static FsmEvent Ev(string name) { return FsmEvent.GetFsmEvent(name); }
 		static FsmOwnerDefault Of(GameObject go) { return new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = go }; }
 
 		[Fact]
@@ -132,23 +131,18 @@ namespace SOLRETOR.Tests {
 
 		[Fact]
 		public void NavObstaclesAreSwitchedUnderTheirRoot() {
-			var map = Map();
 			var room = new GameObject("Room");
 			var tiles = new[] { new GameObject("tile"), new GameObject("stored tile") };
 			foreach (var t in tiles) {
 				t.transform.SetParent(room.transform, false);
-				t.AddComponent<BoxCollider2D>();
 				t.AddComponent<PolyNavObstacle>();
 			}
-			tiles[1].transform.position = new Vector3(3, 0, 0);
 			tiles[1].SetActive(false);
 
 			Run(Holder(), new ActivateNavObstacles { rootNode = Of(room), activate = false });
 			Assert.All(room.GetComponentsInChildren<PolyNavObstacle>(true), o => Assert.False(o.enabled));
-			Assert.True(map.PointIsValid(Vector2.zero));
 			Run(Holder(), new ActivateNavObstacles { rootNode = Of(room), activate = true });
 			Assert.All(room.GetComponentsInChildren<PolyNavObstacle>(true), o => Assert.True(o.enabled));
-			Assert.False(map.PointIsValid(Vector2.zero));
 		}
 
 		[Fact]

@@ -56,14 +56,8 @@ namespace SOLRETOR.Tests {
 		}
 
 		// A machine on a new object whose start state runs the action; each event leads to a state of its name.
-		static PlayMakerFSM Run(FsmStateAction action, params string[] events) {
-			var f = FsmBuilder.Add(new GameObject("Machine"), "Test").State("Run", action);
-			foreach (var e in events) f.State(e).Transition("Run", e, e);
-			Host.Step();
-			return f;
-		}
+		static PlayMakerFSM Run(FsmStateAction action, params string[] events) { return Run(events, action); }
 
-		static FsmEvent Ev(string name) { return FsmEvent.GetFsmEvent(name); }
 
 		[Fact]
 		public void OperatorLowersTheWeaponsReadyPointsBySkill() {

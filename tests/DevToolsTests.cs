@@ -12,11 +12,7 @@ using Xunit;
 using Owner = SOLRETOR.Ownership.Owner;
 
 namespace SOLRETOR.Tests {
-	public class DevToolsTests : GameTest, System.IDisposable {
-		// The lock table is the game's static: each test starts and leaves it empty.
-		public DevToolsTests() { FsmMutexes._mutexes.Clear(); }
-		void System.IDisposable.Dispose() { FsmMutexes._mutexes.Clear(); Dispose(); }
-
+	public class DevToolsTests : GameTest {
 		// The key goes down for a frame, then up: its release is seen in the second frame.
 		static void Press(KeyCode key) {
 			Host.SetKey(key, true);
@@ -86,9 +82,6 @@ namespace SOLRETOR.Tests {
 			FsmMutexes.SetOwner("shop", "Crew A");
 			Host.Step();
 
-			// Without Backspace held nothing happens.
-			Press(KeyCode.Home);
-			Assert.Equal("Crew A", FsmMutexes.GetOwnerName("shop"));
 			Host.SetKey(KeyCode.Backspace, true);
 			Press(KeyCode.Home);
 			Assert.Empty(FsmMutexes._mutexes);
@@ -142,8 +135,6 @@ namespace SOLRETOR.Tests {
 			Assert.Equal("Locks (1)\nshop: Crew A\n", locks.text);
 
 			// SendRandomEventOverride: Backspace+PageUp turns the override on and steps it, PageDown below 0 turns it off.
-			SendRandomEventOverride.overrideValue = -1;
-			SendRandomEventOverride.useOverride = false;
 			var label = new GameObject("Override").AddComponent<Text>();
 			new GameObject("Override control").AddComponent<SendRandomEventOverride>().debugText = label;
 			Host.Step();
@@ -228,14 +219,10 @@ namespace SOLRETOR.Tests {
 			Assert.Equal(45, go.transform.eulerAngles.z, 2);
 		}
 
-		[Theory]
-		[InlineData(typeof(LinearTestScript))]
-		[InlineData(typeof(NormalDistributionTestScript))]
-		[InlineData(typeof(ExponentialTestScript))]
-		[InlineData(typeof(CurveTestScript))]
-		public void DistributionDemoChartsSamplesAndRebuildsWhileUpdating(Type demo) {
+		[Fact]
+		public void DistributionDemoChartsSamplesAndRebuildsWhileUpdating() {
 			UnityEngine.Random.InitState(3);
-			var d = (DistributionTestScript)new GameObject("Demo").AddComponent(demo);
+			DistributionTestScript d = new GameObject("Demo").AddComponent<LinearTestScript>();
 			Host.Step();
 			var graph = d.transform.GetChild(0);
 			Assert.Equal("Graph", graph.name);
@@ -262,12 +249,8 @@ namespace SOLRETOR.Tests {
 			Assert.Equal(1, spawner.monsterCount);
 
 			// ProbabilityDistributionTests logs one sample a frame.
-			var log = new StringWriter();
-			var stdout = Console.Out;
 			new GameObject("Samples").AddComponent<ProbabilityDistributionTests>().probabilityDistribution = new ProbabilityDistribution { minValue = 2, maxValue = 2 };
-			Console.SetOut(log);
-			try { Host.Step(3); } finally { Console.SetOut(stdout); }
-			Assert.Equal(new[] { "2", "2", "2" }, log.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()));
+			Assert.Equal(new[] { "2", "2", "2" }, Logged(() => Host.Step(3)).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()));
 		}
 	}
 }

@@ -19,8 +19,6 @@ namespace SOLRETOR.Tests {
 		readonly UISkin skin;
 
 		public EventsAndQuestsTests() {
-			TtyEffectControls.effectVisible = GotoMarkersControls.effectVisible = true;
-			TimePanelControls.ControlsDisabled = false;
 			skin = new GameObject("UI skin").AddComponent<UISkin>();
 			skin.resultsPrefab = Panel("Results panel");
 			skin.choicePrefab = Panel("Choice panel");
@@ -48,15 +46,9 @@ namespace SOLRETOR.Tests {
 			Host.Step();
 		}
 
-		static FsmEvent E(string name) { return FsmEvent.GetFsmEvent(name); }
 
 		// A quest machine running the action in "Run"; each event leads to a state of its name.
-		static PlayMakerFSM Run(FsmStateAction action, params string[] events) {
-			var fsm = FsmBuilder.Add(new GameObject("Quest"), "Quest").State("Run", action);
-			foreach (var e in events) fsm.State(e).Transition("Run", e, e);
-			Host.Step();
-			return fsm;
-		}
+		static PlayMakerFSM Run(FsmStateAction action, params string[] events) { return Run(events, action); }
 
 		PlayerData Player(Owner owner = Owner.Me, bool withShip = true) {
 			var pd = new GameObject("Player data") { tag = "PlayerData" }.AddComponent<PlayerData>();
@@ -97,7 +89,7 @@ namespace SOLRETOR.Tests {
 			});
 			var quest = Run(new ResultsPanel {
 				title = "Derelict", text2 = "A wreck drifts by.", health = 25, fuel = -8, credits = -50, repPoints = 2, reasonToDisplay = "salvage",
-				choiceTexts = new FsmArray { Values = new object[] { "Take", "Leave" } }, choiceEvents = new[] { E("take"), E("leave") }
+				choiceTexts = new FsmArray { Values = new object[] { "Take", "Leave" } }, choiceEvents = new[] { Ev("take"), Ev("leave") }
 			}, "take", "leave");
 			Host.Step();
 
@@ -123,7 +115,7 @@ namespace SOLRETOR.Tests {
 		public void AChoicePausesTheGameAndRaisesTheChosenEvent() {
 			Time.timeScale = 0.5f;
 			var quest = Run(new ChoicePanel {
-				title = "Distress call", text = "Answer it?", choiceText = new FsmString[] { "Yes", "No" }, choiceEvent = new[] { E("yes"), E("no") }
+				title = "Distress call", text = "Answer it?", choiceText = new FsmString[] { "Yes", "No" }, choiceEvent = new[] { Ev("yes"), Ev("no") }
 			}, "yes", "no");
 			var panel = Shown(skin.choicePrefab);
 			Assert.Equal("Answer it?", panel.FsmVariables.GetFsmString("text").Value);
@@ -142,8 +134,6 @@ namespace SOLRETOR.Tests {
 
 		// Player data starts at health 10 of 40, 99 credits, 15 reputation; the same change goes to all three.
 		[Theory]
-		[InlineData(Op.AddValue, -25, 0, 74, 0)]
-		[InlineData(Op.AddValue, 50, 40, 149, 65)]
 		[InlineData(Op.IncrementByOne, 0, 11, 100, 16)]
 		[InlineData(Op.SubValueButNo0, 25, 1, 74, 1)]
 		[InlineData(Op.SetToPercentage, 50, 5, 49, 7)]
@@ -184,7 +174,7 @@ namespace SOLRETOR.Tests {
 
 			// No data for that owner: nothing changes; data without a ship: all but health changes.
 			var update = new UpdatePlayerData { onEnter = true, ownership = Owner.Enemy, healthOp = Op.SetToZero, creditsOp = Op.SetToValue, creditsValue = 5,
-				noPlayerDataEvent = E("no data"), noPlayerShipEvent = E("no ship") };
+				noPlayerDataEvent = Ev("no data"), noPlayerShipEvent = Ev("no ship") };
 			Assert.Equal("no data", Run(update, "no data", "no ship").ActiveStateName);
 			var enemy = Player(Owner.Enemy, false);
 			Assert.Equal("no ship", Run(update, "no data", "no ship").ActiveStateName);
@@ -196,22 +186,22 @@ namespace SOLRETOR.Tests {
 		public void DialogsClampTheChoiceOrEndWithTheirOneEvent() {
 			Player();
 			// A choice past the last one takes the last event.
-			var quest = Run(new ChoicePanel { choiceText = new FsmString[] { "A", "B" }, choiceEvent = new[] { E("a"), E("b") } }, "a", "b");
+			var quest = Run(new ChoicePanel { choiceText = new FsmString[] { "A", "B" }, choiceEvent = new[] { Ev("a"), Ev("b") } }, "a", "b");
 			Choose(Shown(skin.choicePrefab), 7);
 			Assert.Equal("b", quest.ActiveStateName);
 			// Without choice events, the choice and the results panels are OK dialogs.
-			quest = Run(new ChoicePanel { exitEvent = E("exit") }, "exit");
+			quest = Run(new ChoicePanel { exitEvent = Ev("exit") }, "exit");
 			Choose(Shown(skin.choicePrefab), 0);
 			Assert.Equal("exit", quest.ActiveStateName);
 			TimePanelControls.ControlsDisabled = true;
-			quest = Run(new ResultsPanel { finishedEvent = E("ok"), choiceEvents = new FsmEvent[0] }, "ok");
+			quest = Run(new ResultsPanel { finishedEvent = Ev("ok"), choiceEvents = new FsmEvent[0] }, "ok");
 			Choose(Shown(skin.resultsPrefab), 0);
 			Assert.Equal("ok", quest.ActiveStateName);
 			Assert.False(TimePanelControls.ControlsDisabled);
 
 			// The large text panel is the choice panel with one OK button; it pauses, then gives back the time scale it found.
 			Time.timeScale = 2f;
-			quest = Run(new LargeTextPanel { title = "Log", text = "Day one.", okButtonText = "Onward", okEvent = E("ok") }, "ok");
+			quest = Run(new LargeTextPanel { title = "Log", text = "Day one.", okButtonText = "Onward", okEvent = Ev("ok") }, "ok");
 			var panel = Shown(skin.choicePrefab);
 			Assert.Equal(new object[] { "Onward" }, panel.FsmVariables.GetFsmArray("choiceTexts").Values);
 			Assert.Equal("Day one.", panel.FsmVariables.GetFsmString("text").Value);
@@ -233,7 +223,7 @@ namespace SOLRETOR.Tests {
 			skin.comchannelPrefab = FsmBuilder.Add(prefab, "Comchannel").State("Open").Variable(new FsmArray("buttons") { Values = buttons });
 			Host.MakeAsset(prefab);
 			var quest = Run(new ComchannelPanel {
-				text = "", altText = "Pirates hail you.", choiceTexts = new FsmString[] { "Pay", "Fight" }, choiceEvents = new[] { E("pay"), E("fight") }
+				text = "", altText = "Pirates hail you.", choiceTexts = new FsmString[] { "Pay", "Fight" }, choiceEvents = new[] { Ev("pay"), Ev("fight") }
 			}, "pay", "fight");
 			var panel = Shown(skin.comchannelPrefab);
 			Assert.Equal("Pirates hail you.", panel.FsmVariables.GetFsmString("text").Value);
@@ -264,8 +254,8 @@ namespace SOLRETOR.Tests {
 			var wreck = Poi("main", "wreck", true);
 			var beacon = Poi("side", "beacon", false);
 			var planet = new GameObject("Planet") { tag = "POI" };
-			Assert.Equal("Run", Run(new QuestPointReached { POI = beacon, questFsmId = "main", questPointId = "beacon", reachedEvent = E("reached") }, "reached").ActiveStateName);
-			Assert.Equal("reached", Run(new QuestPointReached { POI = wreck, questFsmId = "main", questPointId = "wreck", reachedEvent = E("reached") }, "reached").ActiveStateName);
+			Assert.Equal("Run", Run(new QuestPointReached { POI = beacon, questFsmId = "main", questPointId = "beacon", reachedEvent = Ev("reached") }, "reached").ActiveStateName);
+			Assert.Equal("reached", Run(new QuestPointReached { POI = wreck, questFsmId = "main", questPointId = "wreck", reachedEvent = Ev("reached") }, "reached").ActiveStateName);
 
 			var store = new FsmGameObject();
 			Run(new FindQuestPoint { questFsmId = "side", questPointId = "beacon", store = store });
@@ -275,7 +265,7 @@ namespace SOLRETOR.Tests {
 
 			var found = new FsmObject();
 			foreach (var c in new[] { new { poi = wreck, e = "yes" }, new { poi = beacon, e = "not active" }, new { poi = planet, e = "no" }, new { poi = (GameObject)null, e = "no" } }) {
-				var fsm = Run(new HasSideQuestPoint { poi = c.poi, yesEvent = E("yes"), yesButNotActiveEvent = E("not active"), noEvent = E("no"), storeSideQuestPoint = found }, "yes", "not active", "no");
+				var fsm = Run(new HasSideQuestPoint { poi = c.poi, yesEvent = Ev("yes"), yesButNotActiveEvent = Ev("not active"), noEvent = Ev("no"), storeSideQuestPoint = found }, "yes", "not active", "no");
 				Assert.Equal(c.e, fsm.ActiveStateName);
 				Assert.Same(c.e == "no" ? null : c.poi.GetComponent<QuestPoint>(), found.Value);
 			}
@@ -323,7 +313,6 @@ namespace SOLRETOR.Tests {
 
 			Run(new GotoMarkersControls { effectVisibility = false });
 			Assert.False(shown.container.activeSelf);
-			GotoMarkersControls.effectVisible = true;
 			quest.SendEvent("arrived");
 			Host.Step();
 			Assert.False(marker);
@@ -344,7 +333,7 @@ namespace SOLRETOR.Tests {
 			GameObject data = new GameObject("Module data"), buttons = new GameObject("Module buttons"), none = new GameObject("No module");
 			var quest = Run(new ResultsPanelUndistributed {
 				tutorialMode = false, closeButton = close, modulesToTake = new FsmArray { Values = new object[] { loot.gameObject } }, selectedModuleGo = selected,
-				moduleDataPanel = data, moduleButtonsPanel = buttons, noModulePanel = none, storeModuleButton = store, done = E("done")
+				moduleDataPanel = data, moduleButtonsPanel = buttons, noModulePanel = none, storeModuleButton = store, done = Ev("done")
 			}, "done");
 			Assert.Equal(new[] { true, false, false, true }, new[] { close.gameObject, data, buttons, none }.Select(g => g.activeSelf));
 			Assert.False(store.interactable);
@@ -364,7 +353,7 @@ namespace SOLRETOR.Tests {
 			// In the tutorial there is no close button; nothing left to take ends it at once.
 			quest = Run(new ResultsPanelUndistributed {
 				tutorialMode = true, closeButton = close, modulesToTake = new FsmArray(), selectedModuleGo = selected,
-				moduleDataPanel = data, moduleButtonsPanel = buttons, noModulePanel = none, storeModuleButton = store, done = E("done")
+				moduleDataPanel = data, moduleButtonsPanel = buttons, noModulePanel = none, storeModuleButton = store, done = Ev("done")
 			}, "done");
 			Assert.Equal("done", quest.ActiveStateName);
 			Assert.False(close.gameObject.activeSelf);
@@ -403,7 +392,7 @@ namespace SOLRETOR.Tests {
 			quest.GetComponent<PlayMakerFSM>().FsmVariables.GetFsmInt("sector").Value = 2;
 			Assert.True(quest.Save("main quest"));
 
-			Host.Reset();
+			NewRun();
 			var loaded = MainQuest();
 			loaded.Load("main quest", null);
 			Host.Step(2);

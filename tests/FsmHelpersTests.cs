@@ -9,12 +9,7 @@ using Xunit;
 using Owner = SOLRETOR.Ownership.Owner;
 
 namespace SOLRETOR.Tests {
-	public class FsmHelpersTests : GameTest, System.IDisposable {
-		// The lock table is the game's static: each test starts and leaves it empty.
-		public FsmHelpersTests() { FsmMutexes._mutexes.Clear(); }
-		void System.IDisposable.Dispose() { FsmMutexes._mutexes.Clear(); Dispose(); }
-
-		static FsmEvent Ev(string name) { return FsmEvent.GetFsmEvent(name); }
+	public class FsmHelpersTests : GameTest {
 		static FsmOwnerDefault On(GameObject go) { return new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = go }; }
 		static FsmEventTarget To(GameObject go) { return new FsmEventTarget { target = FsmEventTarget.EventTarget.GameObject, gameObject = On(go) }; }
 
@@ -177,11 +172,11 @@ namespace SOLRETOR.Tests {
 				new FloatTest { float1 = 1, float2 = 1.0000001f, storeGreaterThan = b[5], storeGreaterThanOrEqual = b[6], storeLessThan = b[7], storeLessThanOrEqual = b[8], storeEqual = b[9] },
 				new IntTest { int1 = 4, int2 = 4, storeGreaterThan = b[10], storeGreaterThanOrEqual = b[11], storeLessThan = b[12], storeLessThanOrEqual = b[13], storeEqual = b[14] });
 
-			// SetFsmGameObjectArray copies into the named array of the target's machine; a missing name changes nothing.
+			// SetFsmGameObjectArray copies into the named array of the target's machine; a missing name is warned of.
 			var shipA = new GameObject("Ship A", typeof(Ownership)) { tag = "IntViewShip" };
 			var shipB = new GameObject("Ship B") { tag = "IntViewShip" };
 			shipB.AddComponent<Ownership>().SetOwner(Owner.Enemy);
-			var target = FsmBuilder.Add(new GameObject("Fleet"), "Fleet").State("Idle").Variable(new FsmArray("ships")).Variable(new FsmArray("others"));
+			var target = FsmBuilder.Add(new GameObject("Fleet"), "Fleet").State("Idle").Variable(new FsmArray("ships"));
 			var ships = new FsmArray { Values = new object[] { shipA, shipB } };
 			var found = new FsmArray();
 			var stored = new FsmFloat();
@@ -197,13 +192,13 @@ namespace SOLRETOR.Tests {
 				new ResourcesLoad { resourceName = "Prefabs/Drone", storeInstance = loaded },
 				new SetOwnership { gameObject = On(shipA), owner = Owner.Me },
 				new GetOwnership { gameObject = On(shipB), storeOwner = owner });
-			Host.Step();
+			var log = Logged(() => Host.Step());
 
 			Assert.Equal("TTFFF", Bits(b.Take(5).ToArray()));
 			Assert.Equal("FTTTT", Bits(b.Skip(5).Take(5).ToArray()));
 			Assert.Equal("FTFTT", Bits(b.Skip(10).ToArray()));
 			Assert.Equal(new object[] { shipA, shipB }, target.FsmVariables.FindFsmArray("ships").Values);
-			Assert.Empty(target.FsmVariables.FindFsmArray("others").Values);
+			Assert.Contains("Could not find variable: missing", log);
 			Assert.Equal(new[] { shipA, shipB }, found.Values);
 			Assert.Contains(stored.Value, new[] { 1.5f, 2.5f });
 			Assert.Same(drone, loaded.Value);

@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using HutongGames.PlayMaker;
 using StandIns;
 using Xunit;
 
@@ -29,6 +30,25 @@ namespace SOLRETOR.Tests {
 						f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
 				if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
 			}
+		}
+
+		// A machine whose "Run" state runs the actions, with a state and a transition from "Run" for each event, after its first frame.
+		protected static PlayMakerFSM Run(string[] events, params FsmStateAction[] actions) {
+			var f = FsmBuilder.Add(new UnityEngine.GameObject("Machine"), "Test").State("Run", actions);
+			foreach (var e in events) f.State(e).Transition("Run", e, e);
+			Host.Step();
+			return f;
+		}
+
+		protected static FsmEvent Ev(string name) { return FsmEvent.GetFsmEvent(name); }
+
+		// What the game printed (Debug.Log and the like) while running.
+		protected static string Logged(Action run) {
+			var was = Console.Out;
+			var log = new StringWriter();
+			Console.SetOut(log);
+			try { run(); } finally { Console.SetOut(was); }
+			return log.ToString();
 		}
 
 		public void Dispose() {

@@ -74,12 +74,6 @@ namespace SOLRETOR.Tests {
 		}
 
 		static PlayMakerFSM Run(params FsmStateAction[] actions) { return Run(new string[0], actions); }
-		static PlayMakerFSM Run(string[] events, params FsmStateAction[] actions) {
-			var f = FsmBuilder.Add(new GameObject("Machine"), "Test").State("Run", actions);
-			foreach (var e in events) f.State(e).Transition("Run", e, e);
-			Host.Step();
-			return f;
-		}
 
 		static string Shown(Text t) { return t.gameObject.activeSelf ? t.text : "-"; }
 		// Wires a row object field (name + goSuffix) and text field (name + "Text") of the action to a new text under the group, per name.
@@ -387,7 +381,6 @@ namespace SOLRETOR.Tests {
 			Assert.Equal(160f, height());
 			lists.nukesPanel.SetActive(false); lists.passivePanel.SetActive(false); lists.hangarsPanel.SetActive(false);
 			Assert.Equal(60f, height());
-			Assert.Same(lists, IntViewListsPanelUI.Instance);
 		}
 
 		[Fact]

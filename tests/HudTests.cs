@@ -94,12 +94,6 @@ namespace SOLRETOR.Tests {
 		}
 
 		// A machine whose start state runs the actions; each event leads to a state of its name.
-		static PlayMakerFSM Run(string[] events, params FsmStateAction[] actions) {
-			var f = FsmBuilder.Add(new GameObject("Machine"), "Test").State("Run", actions);
-			foreach (var e in events) f.State(e).Transition("Run", e, e);
-			Host.Step();
-			return f;
-		}
 
 		[Fact]
 		public void ThePlayerPanelShowsTheShipAndAModuleInfoTellsAReactor() {
@@ -268,7 +262,6 @@ namespace SOLRETOR.Tests {
 			TimePanelControls.ControlsDisabled = true;
 			Host.Step();
 			Assert.False(t.playButton.interactable);
-			TimePanelControls.ControlsDisabled = false;
 		}
 
 		[Fact]
@@ -305,14 +298,12 @@ namespace SOLRETOR.Tests {
 				storeDisplayName = name, storeHealthStr = hp, storeSkills = skills });
 			Assert.Equal("Anna 8/10", name.Value + " " + hp.Value);
 
-			StarmapLogPanelUI.Clear();
 			var log = new GameObject("Log") { tag = "Starmap log panel" }.AddComponent<StarmapLogPanelUI>();
 			log.text = Text("log text");
 			StarmapLogPanelUI.AddLine(StarmapLogPanelUI.MsgType.Normal, "Arrived");
 			Assert.False(StarmapLogPanelUI.LogChange("Fuel +{2}", "", 5, 3, false));
 			Assert.True(StarmapLogPanelUI.LogChange("", "Fuel {2}", 5, 3, true));
 			Assert.Equal("# <color=#ffffff>Arrived</color>\n<b># <color=#00ff00>Fuel -2</color></b>\n", log.text.text);
-			StarmapLogPanelUI.Clear();
 		}
 	}
 }

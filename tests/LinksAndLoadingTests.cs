@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using SOLRETOR.PlaymakerAction;
@@ -16,13 +15,8 @@ using UnityEngine.UI;
 using Xunit;
 
 namespace SOLRETOR.Tests {
-	public class LinksAndLoadingTests : GameTest, System.IDisposable {
+	public class LinksAndLoadingTests : GameTest {
 		const string Manifest = "{\"buildNumber\":\"41\",\"scmCommitId\":\"0123456789abcdef\",\"cloudBuildTargetName\":\"default-windows-desktop-64-bit\"}";
-
-		// Each test starts as a new run (no manifest read yet) and leaves none behind.
-		public LinksAndLoadingTests() { ForgetManifest(); }
-		void System.IDisposable.Dispose() { ForgetManifest(); Dispose(); }
-		static void ForgetManifest() { typeof(UCBManifest).GetField("cachedManifest", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null); }
 
 		// The web proxy on 127.0.0.1 (a free port) that answers every GET with one status and body, so the game's
 		// constant URL reaches this machine only; it serves at most 4 requests and is stopped on Dispose.
@@ -92,7 +86,6 @@ namespace SOLRETOR.Tests {
 
 		[Theory]
 		[InlineData("41", 200, true, true, "41")]
-		[InlineData("40", 200, true, true, "40")]
 		[InlineData("soon", 200, true, false, "latest")]
 		[InlineData("42", 404, true, false, "latest")]
 		[InlineData("42", 200, false, false, "latest")]

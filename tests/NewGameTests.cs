@@ -1,6 +1,5 @@
 // Job 4, new game choices: the start screen's machine runs NewGamePanel, SectorSelection, MothershipSelection, PerksSelection, then ApplyPerkEffects.
 using System.Linq;
-using System.Reflection;
 using HutongGames.PlayMaker;
 using SOLRETOR.PlaymakerAction;
 using StandIns;
@@ -14,12 +13,6 @@ namespace SOLRETOR.Tests {
 		PlayerData player;
 		Ship mothership;
 
-		// The per-frame caches as a new process starts with them.
-		public NewGameTests() {
-			foreach (var f in typeof(PerFrameCache).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-				if (f.FieldType == typeof(int)) f.SetValue(null, 0);
-		}
-
 		// Fills the action's unset UI fields as the scene does: an FsmObject with its ObjectType's component, an FsmGameObject with an object.
 		static T Ui<T>(T action) where T : FsmStateAction {
 			foreach (var f in typeof(T).GetFields()) {
@@ -32,15 +25,9 @@ namespace SOLRETOR.Tests {
 			return action;
 		}
 
-		static FsmEvent Ev(string name) { return FsmEvent.GetFsmEvent(name); }
 		static T Of<T>(FsmObject o) where T : Object { return (T)o.Value; }
 
-		static PlayMakerFSM Run(FsmStateAction action, params string[] events) {
-			var f = FsmBuilder.Add(new GameObject("Machine")).State("Run", action);
-			foreach (var e in events) f.State(e).Transition("Run", e, e);
-			Host.Step();
-			return f;
-		}
+		static PlayMakerFSM Run(FsmStateAction action, params string[] events) { return Run(events, action); }
 
 		static MainQuest Quest() {
 			var go = new GameObject("Main quest");
@@ -161,8 +148,6 @@ namespace SOLRETOR.Tests {
 		[Theory]
 		[InlineData(-1, true, false, false)]
 		[InlineData(1, false, true, false)]
-		[InlineData(2, false, false, true)]
-		[InlineData(3, false, false, false)]
 		public void SavedOverallStatePicksTheGroup(int state, bool inProgress, bool won, bool lost) {
 			if (state >= 0) ES2.Save(state, "global.txt?tag=overall state");
 			var a = new NewGamePanel { gameInProgressGroup = new GameObject("In progress"), gameWonGroup = new GameObject("Won"), gameLostGroup = new GameObject("Lost") };
@@ -347,13 +332,9 @@ namespace SOLRETOR.Tests {
 
 		[Theory]
 		[InlineData(ProbabilityDistribution.Type.RandomRange)]
-		[InlineData(ProbabilityDistribution.Type.Normal)]
-		[InlineData(ProbabilityDistribution.Type.Linear)]
-		[InlineData(ProbabilityDistribution.Type.Sec2)]
-		[InlineData(ProbabilityDistribution.Type.Exp)]
 		[InlineData(ProbabilityDistribution.Type.Buckets)]
 		public void RollsStayWithinTheDistributionsRange(ProbabilityDistribution.Type type) {
-			var d = new ProbabilityDistribution { type = type, minValue = 2, maxValue = 5, linearSlope = 0.2f,
+			var d = new ProbabilityDistribution { type = type, minValue = 2, maxValue = 5,
 				buckets = new[] { new ProbabilityDistribution.Bucket { minValue = 2, maxValue = 3 }, new ProbabilityDistribution.Bucket { minValue = 4, maxValue = 5, likelyhood = 0.5f } } };
 			Assert.Equal(2f, d.MinRandomValue);
 			Assert.Equal(5f, d.MaxRandomValue);

@@ -1,7 +1,5 @@
 // Job 3, player id and permanent unlocks: PlayerProfile, and the UnlockShip, UnlockPicture and UnlockablePictureList actions.
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using HutongGames.PlayMaker;
 using SOLRETOR.PlaymakerAction;
 using StandIns;
@@ -11,17 +9,6 @@ using Xunit;
 
 namespace SOLRETOR.Tests {
 	public class PlayerProfileTests : GameTest {
-		public PlayerProfileTests() { NewRun(); }
-
-		// A new process: the scene gone, the game's in-memory id and picture unlocks and per-frame caches as it starts with them.
-		static void NewRun() {
-			Host.Reset();
-			const BindingFlags S = BindingFlags.Static | BindingFlags.NonPublic;
-			typeof(PlayerProfile).GetField("uid", S).SetValue(null, null);
-			typeof(UnlockPicture).GetField("unlockedPicturePrefabNames", S).SetValue(null, new List<string>());
-			foreach (var f in typeof(PerFrameCache).GetFields(S)) if (f.FieldType == typeof(int)) f.SetValue(null, 0);
-		}
-
 		static Ship ShipPrefab(string name, bool byDefault = false) {
 			var go = new GameObject(name);
 			var ship = go.AddComponent<Ship>();
@@ -84,15 +71,10 @@ namespace SOLRETOR.Tests {
 			Assert.Equal(uid, PlayerProfile.UID);
 			Assert.True(UnlockShip.CheckIfUnlocked(ShipPrefab("Corvette")));
 			Assert.Equal(new[] { "Nebula", "Locked", "Locked" }, Shown(Gallery(Picture("Locked"), Picture("Nebula"), Picture("Pulsar"), Picture("Comet"))));
-		}
 
-		[Fact]
-		public void IdIsMadeOnceAndResavedOnlyToTheFile() {
-			string first = PlayerProfile.UID;
-			Assert.Equal(first, PlayerProfile.UID);
-			Assert.Equal(first, ES2.Load<string>("profile.txt?tag=uid"));
+			// A re-saved id goes only to the file: this run keeps its id, the next reads the new one.
 			PlayerProfile.ReSaveUID("ABCDEFGHIJKLMNOP");
-			Assert.Equal(first, PlayerProfile.UID);
+			Assert.Equal(uid, PlayerProfile.UID);
 			NewRun();
 			Assert.Equal("ABCDEFGHIJKLMNOP", PlayerProfile.UID);
 		}

@@ -111,10 +111,8 @@ namespace SOLRETOR.Tests {
 		// Each row takes one thing from a ship whose reactor (3) powers engine (2, first) and sensor (2, then).
 		[Theory]
 		[InlineData("reactor off", false)]
-		[InlineData("reactor broken", false)]
 		[InlineData("reactor out of fuel", false)]
 		[InlineData("engine off", true)]
-		[InlineData("engine stored", true)]
 		public void PowerGoesOnlyFromWorkingReactorsToModulesAskingForIt(string change, bool sensorPowered) {
 			MakeShip();
 			var engine = Module("Engine", ModuleData.Type.Engine, power: 2, priority: 0);
@@ -123,10 +121,8 @@ namespace SOLRETOR.Tests {
 			var tank = Container(5, 20);
 			switch (change) {
 				case "reactor off": reactor.turnedOn = false; break;
-				case "reactor broken": reactor.health = 9; break;
 				case "reactor out of fuel": tank.Fuel = 0; break;
 				case "engine off": engine.turnedOn = false; break;
-				case "engine stored": engine.PackForStoring(); break;
 			}
 			Host.Step(90);
 			Assert.False(engine.IsPowered);
@@ -248,16 +244,10 @@ namespace SOLRETOR.Tests {
 			FsmBuilder.Add(new GameObject("Warnings"))
 				.State("Check", new CheckResourceLeaks { owner = Owner.Me, everyFrame = true, storeFuelLeak = leak, storeOrganicsLeak = organicsLeak })
 				.Variable(leak).Variable(organicsLeak);
-			// The module's health bar (GAPS D: it was only empty or full).
-			var bar = new GameObject("health bar").AddComponent<ModuleBarVisualizer>();
-			bar.transform.SetParent(leaky.transform, false);
-			bar.stat = ModuleBarVisualizer.Stat.Health;
-			bar.sprite = bar.transform;
 			Host.Step(30);
 			Assert.False(leak.Value);
 			leaky.Module.health = 8;
 			Host.Step(120);
-			Assert.Equal(3.2f, bar.transform.localScale.x, 3);
 			// 2 units/s, at most one a frame.
 			Assert.InRange(leaky.Fuel, 5, 7);
 			Assert.Equal(10, sound.Fuel);

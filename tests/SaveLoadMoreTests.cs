@@ -3,32 +3,18 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using HutongGames.PlayMaker;
 using SOLRETOR.PlaymakerAction;
 using SOLRETOR.Space;
 using StandIns;
 using UnityEngine;
 using Xunit;
+using static SOLRETOR.Tests.SaveLoadTests;
 
 namespace SOLRETOR.Tests {
 	public class SaveLoadMoreTests : GameTest {
-		const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 		GameObject root, bg, rocks, mapShip, ship, door, laser, nuke, station, merc;
 		PrefabFinderFromPool finder;
-
-		static GameObject Go(string name, GameObject parent, params Type[] types) {
-			var go = new GameObject(name);
-			if (parent == null) Host.MakeAsset(go); else go.transform.SetParent(parent.transform, false);
-			foreach (var t in types) go.AddComponent(t);
-			return go;
-		}
-
-		static PlayMakerFSM Fsm(GameObject go, params string[] states) {
-			var f = go.GetComponent<PlayMakerFSM>() ?? FsmBuilder.Add(go, go.name);
-			foreach (var s in states) f.State(s);
-			return f;
-		}
 
 		static GameObject Module(string name, params Type[] kinds) {
 			var go = Go(name, null, kinds);
@@ -104,16 +90,6 @@ namespace SOLRETOR.Tests {
 				.Transition("Start", "FINISHED", "Play").GlobalTransition("save", "Save").Transition("Save", "saved", "Play");
 		}
 
-		static GameObject Spawn(GameObject prefab, Transform parent) {
-			return Instantiate.DoInstantiate(prefab, parent);
-		}
-
-		static void Set(GameObject go, string state, string var = null, object value = null) {
-			var f = go.GetComponent<PlayMakerFSM>();
-			if (var != null) f.FsmVariables.FindVariable(var).RawValue = value;
-			f.SetState(state);
-		}
-
 		// A battle played a little: every saved value set away from its prefab's.
 		void Play(GameObject r) {
 			var s = Spawn(ship, r.transform);
@@ -158,35 +134,6 @@ namespace SOLRETOR.Tests {
 			{ typeof(Shop), "displayName" },
 		};
 
-		static object Get(object o, string path) {
-			foreach (var m in path.Split('.')) {
-				var f = o.GetType().GetField(m, All);
-				o = f != null ? f.GetValue(o) : o.GetType().GetProperty(m, All).GetValue(o);
-			}
-			return o;
-		}
-
-		static string Show(object v) {
-			var go = v as GameObject;
-			if ((object)go != null) return TransformUtil.GetPath(go.transform);
-			var e = v as Array;
-			return e != null ? string.Join(",", e.Cast<object>()) : v == null ? "null" : v.ToString();
-		}
-
-		// What the files save: the tree under the root, the saved values and the machines.
-		static List<string> Snapshot(GameObject r) {
-			var lines = new List<string>();
-			foreach (var c in r.GetComponentsInChildren<Component>(true)) {
-				string members, p = TransformUtil.GetPath(c.transform) + " " + c.GetType().Name + ":";
-				var f = c as PlayMakerFSM;
-				if (f != null)
-					lines.Add(p + f.enabled + " " + f.ActiveStateName + " " + string.Join(" ", f.FsmVariables.GetAllNamedVariables().Select(v => v.Name + "=" + Show(v.RawValue))));
-				else if (Saved.TryGetValue(c.GetType(), out members))
-					lines.Add(p + string.Join(" ", members.Split(' ').Select(m => m + "=" + Show(Get(c, m)))));
-			}
-			return lines;
-		}
-
 		[Fact]
 		public void SavedBattleLoadsAgainWithBackgroundShipsDoorsWeaponsAndShopStock() {
 			Scene();
@@ -194,7 +141,7 @@ namespace SOLRETOR.Tests {
 			var main = Main(false, game);
 			Host.Step();
 			Play(game.Value);
-			var saved = Snapshot(game.Value);
+			var saved = Snapshot(game.Value, Saved);
 			main.SendEvent("save");
 			Assert.Equal("Play", main.ActiveStateName);
 			var files = Directory.GetFiles(Path.Combine(Application.persistentDataPath, "battle"), "*", SearchOption.AllDirectories)
@@ -203,13 +150,13 @@ namespace SOLRETOR.Tests {
 				Assert.Contains(files, f => f.EndsWith("." + kind + ".txt"));
 			Assert.Equal(1, ES2.Load<int>(files.Single(f => f.EndsWith(".NukeModule.txt")) + "?tag=TODO"));
 
-			Host.Reset(); // these savers keep nothing in the game's statics: an empty scene is the new run
+			NewRun();
 			Scene();
 			game = new FsmGameObject("game");
 			main = Main(true, game);
 			Host.Step(3);
 			Assert.Equal("Play", main.ActiveStateName);
-			Assert.Equal(saved, Snapshot(game.Value));
+			Assert.Equal(saved, Snapshot(game.Value, Saved));
 		}
 	}
 }

@@ -16,7 +16,7 @@ using UnityEngine.UI;
 using Xunit;
 
 namespace SOLRETOR.Tests {
-	public class SaveLoadTests : GameTest, IDisposable {
+	public class SaveLoadTests : GameTest {
 		const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 		const string LongName = "Experimental antimatter fuel tank";
 
@@ -24,33 +24,15 @@ namespace SOLRETOR.Tests {
 		PrefabFinderFromPool finder;
 		Sprite[] sprites;
 
-		// What a new process of the engine starts from: an empty scene and the game's statics at their initial values.
-		static void NewProcess() {
-			Host.Reset();
-			var types = typeof(SavegameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
-				.OrderBy(t => !t.Name.StartsWith("<")); // the lambdas' holders first: other initializers use them
-			foreach (var t in types) {
-				foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsLiteral && (f.Attributes & FieldAttributes.HasFieldRVA) == 0)
-						f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-				if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
-			}
-		}
-
-		// The next test starts as a new process would, not with the statics these tests loaded.
-		public new void Dispose() {
-			base.Dispose();
-			NewProcess();
-		}
-
-		static GameObject Go(string name, GameObject parent, params Type[] types) {
+		// Shared with SaveLoadMoreTests: Go, Fsm, Spawn, Set, Snapshot.
+		internal static GameObject Go(string name, GameObject parent, params Type[] types) {
 			var go = new GameObject(name);
 			if (parent == null) Host.MakeAsset(go); else go.transform.SetParent(parent.transform, false);
 			foreach (var t in types) go.AddComponent(t);
 			return go;
 		}
 
-		static PlayMakerFSM Fsm(GameObject go, params string[] states) {
+		internal static PlayMakerFSM Fsm(GameObject go, params string[] states) {
 			var f = go.GetComponent<PlayMakerFSM>() ?? FsmBuilder.Add(go, go.name);
 			foreach (var s in states) f.State(s);
 			return f;
@@ -163,13 +145,13 @@ namespace SOLRETOR.Tests {
 				.Transition("Save game", "saved", "Play").Transition("Save game", "not savable", "Not saved");
 		}
 
-		static GameObject Spawn(GameObject prefab, Transform parent, string name = null) {
+		internal static GameObject Spawn(GameObject prefab, Transform parent, string name = null) {
 			var go = Instantiate.DoInstantiate(prefab, parent);
 			if (name != null) go.name += " " + name; // as NameStars names them
 			return go;
 		}
 
-		static void Set(GameObject go, string state, string var = null, object value = null) {
+		internal static void Set(GameObject go, string state, string var = null, object value = null) {
 			var f = go.GetComponent<PlayMakerFSM>();
 			if (var != null) f.FsmVariables.FindVariable(var).RawValue = value;
 			f.SetState(state);
@@ -274,17 +256,23 @@ namespace SOLRETOR.Tests {
 			return v.ToString();
 		}
 
-		// What the files save: the tree under the root, the saved values, the machines, and the globals.
-		static List<string> Snapshot(GameObject root) {
+		// What the files save: the tree under the root, the values saved of the given kinds, and the machines.
+		internal static List<string> Snapshot(GameObject root, Dictionary<Type, string> saved) {
 			var lines = new List<string>();
 			foreach (var c in root.GetComponentsInChildren<Component>(true)) {
 				string members, p = TransformUtil.GetPath(c.transform) + " " + c.GetType().Name + ":";
 				var f = c as PlayMakerFSM;
 				if (f != null)
 					lines.Add(p + f.enabled + " " + f.ActiveStateName + " " + string.Join(" ", f.FsmVariables.GetAllNamedVariables().Select(v => v.Name + "=" + Show(v.RawValue))));
-				else if (Saved.TryGetValue(c.GetType(), out members))
+				else if (saved.TryGetValue(c.GetType(), out members))
 					lines.Add(p + string.Join(" ", members.Split(' ').Select(m => m + "=" + Show(Get(c, m)))));
 			}
+			return lines;
+		}
+
+		// ... with the statics and the globals a game save keeps.
+		static List<string> Snapshot(GameObject root) {
+			var lines = Snapshot(root, Saved);
 			var log = new GameObject("Log");
 			log.SetActive(false);
 			var panel = log.AddComponent<StarmapLogPanelUI>();
@@ -312,7 +300,7 @@ namespace SOLRETOR.Tests {
 			Assert.Contains(files, f => f.Contains("/Cargo hold(Clone)/Storage/Experimental antimatter "));
 			Assert.All(files, f => Assert.True(Path.GetFileName(f).Split('.')[0].Length <= 32, f));
 
-			NewProcess();
+			NewRun();
 			Scene();
 			main = Main(true, new FsmGameObject("game"));
 			Host.Step(3);
@@ -322,14 +310,6 @@ namespace SOLRETOR.Tests {
 			Assert.Equal(saved, loaded);
 			Assert.Equal(played + 2 / 60.0, root.GetComponentInChildren<PlayerData>().realTimePassed, 0.001); // two frames played since the load
 			Assert.Equal(1, root.transform.Find("Ships").childCount);
-		}
-
-		static string Logged(Action run) {
-			var was = Console.Out;
-			var log = new StringWriter();
-			Console.SetOut(log);
-			try { run(); } finally { Console.SetOut(was); }
-			return log.ToString();
 		}
 
 		[Fact]
@@ -343,7 +323,7 @@ namespace SOLRETOR.Tests {
 			Assert.True(UnityEngine.Object.Instantiate(gameRoot).GetComponent<StarmapObjs>().Save("empty"));
 
 			// The next version of the game: the root has no "Fleets" any more and the star prefab is gone.
-			NewProcess();
+			NewRun();
 			Scene();
 			UnityEngine.Object.DestroyImmediate(gameRoot.transform.Find("Fleets").gameObject);
 			finder.prefabPools[0].gameObjects = finder.prefabPools[0].gameObjects.Where(p => p != star).ToArray();
@@ -359,7 +339,7 @@ namespace SOLRETOR.Tests {
 			var bare = UnityEngine.Object.Instantiate(gameRoot).GetComponent<StarmapObjs>();
 			Assert.Equal("loadFactory", Assert.Throws<ArgumentNullException>(() => bare.Load("game", null)).ParamName);
 			bare.Load("empty", null);
-			NewProcess();
+			NewRun();
 			Scene();
 			var game = new FsmGameObject("game");
 			log = Logged(() => { Main(true, game, false); Host.Step(2); });

@@ -33,11 +33,7 @@ namespace SOLRETOR.Tests {
 
 		static float Shown(string name) { return Summary().FsmVariables.GetFsmFloat(name).Value; }
 
-		static PlayMakerFSM Run(FsmStateAction action) {
-			var fsm = FsmBuilder.Add(new GameObject("Machine"), "Machine").State("Run", action);
-			Host.Step();
-			return fsm;
-		}
+		static PlayMakerFSM Run(FsmStateAction action) { return Run(new string[0], action); }
 
 		static IDictionary<string, object> Sent(string name) { return Host.AnalyticsEvents.Single(e => e.Key == name).Value; }
 

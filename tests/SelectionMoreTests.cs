@@ -25,24 +25,27 @@ namespace SOLRETOR.Tests {
 			cam.transform.SetParent(new GameObject("Sector view") { tag = "Sector view camera" }.transform, false);
 			cam.transform.position = new Vector3(0, 0, -10);
 			cam.AddComponent<Camera>();
-			SelectionManager.ClearSelection();
 			var mgr = new GameObject("Mouse actions").AddComponent<SelectionManager>();
 			mgr.layerMask = 1 << 8;
 			mgr.debug = true;
 			var low = Interactable("Low", 8, 2);
 			var high = Interactable("High", 8, 1);
-			Interactable("Other layer", 9, 0);
-			System.Func<object> shown = () => typeof(SelectionManager).GetField("debugText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mgr);
-			Host.SetMousePosition(new Vector2(900, 100));
-			Host.Step();
-			Assert.Equal("Selection (0): \nClick action. cursor: cant, action: cant", shown());
-			Assert.True(high.DoAction(null, high.ListActions(null)[0]));
-			Assert.True(high.DoAction(null, high.ListActions(null)[0]));
-			Assert.False(low.DoAction(null, new MouseAction { fsmEvent = "attack" }));
-			Host.SetMousePosition(new Vector2(512, 384));
-			Host.Step();
-			Assert.Equal("Selection (1): High; \nHovered items (2): High; Low; \nAll possible mouse actions (2): select; select; \nClick action. cursor: select, action: select", shown());
-			SelectionManager.ClearSelection();
+			// Under (900, 100) only an interactable on a layer the manager does not look at.
+			Interactable("Other layer", 9, 0).transform.position = new Vector3(388 / 76.8f, -284 / 76.8f, 0);
+			var log = Logged(() => {
+				Host.SetMousePosition(new Vector2(900, 100));
+				Host.Step();
+				Assert.True(high.DoAction(null, high.ListActions(null)[0]));
+				Assert.True(high.DoAction(null, high.ListActions(null)[0]));
+				Assert.False(low.DoAction(null, new MouseAction { fsmEvent = "attack" }));
+				Host.SetMousePosition(new Vector2(512, 384));
+				Host.Step();
+			});
+			// The cursor's action: "cant" over nothing it looks at, then the interactables' "select".
+			Assert.Equal(new[] { "mouse action: cant: ", "mouse action: select: select" }, log.Split(new[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries));
+			// Only its debug overlay shows the selection (High once) and the hovered ones in priority order.
+			var shown = (string)typeof(SelectionManager).GetField("debugText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mgr);
+			Assert.StartsWith("Selection (1): High; \nHovered items (2): High; Low; \n", shown);
 		}
 
 		[Fact]

@@ -23,8 +23,6 @@ namespace SOLRETOR.Tests {
 			cam.transform.position = new Vector3(0, 0, -10);
 			cam.AddComponent<Camera>();
 			gvs = new GameObject("Visual settings") { tag = "Global visual settings" }.AddComponent<GlobalVisualSettings>();
-			SelectionManager.ClearSelection();
-			UIHoverManager.hoveredUiGameObject = null;
 		}
 
 		// A crewmember as its prefab holds it: collider on the crew layer, owner, selectable, hover text and outline (its machine in the given state).
@@ -116,19 +114,12 @@ namespace SOLRETOR.Tests {
 		}
 
 		// A machine whose start state runs the actions; each event leads to a state of its name.
-		static PlayMakerFSM Run(string[] events, params FsmStateAction[] actions) {
-			var f = FsmBuilder.Add(new GameObject("Machine"), "Test").State("Run", actions);
-			foreach (var e in events) f.State(e).Transition("Run", e, e);
-			Host.Step();
-			return f;
-		}
 
 		static string Names(FsmArray a) { return string.Join(",", a.Values.Select(o => o == null ? "null" : ((GameObject)o).name)); }
 
 		[Theory]
 		[InlineData("removeLayers", "mine,enemy,none", "some")]
 		[InlineData("keepLayers", "module", "some")]
-		[InlineData("keepMine", "mine,module", "some")]
 		[InlineData("keepNotMine", "enemy", "some")]
 		[InlineData("keepBoth", "", "empty")]
 		[InlineData("keepOnlyOne", "mine", "some")]

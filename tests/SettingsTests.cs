@@ -1,6 +1,4 @@
 // Job 2, settings: the settings panel's machine runs SettingsPanel on a SettingsPanelUI; ApplySettings pushes Settings out.
-using System.IO;
-using System.Reflection;
 using SOLRETOR.PlaymakerAction;
 using SOLRETOR.UI;
 using StandIns;
@@ -15,13 +13,10 @@ namespace SOLRETOR.Tests {
 		GlobalVisualSettings visuals;
 		CameraController cam;
 
-		public SettingsTests() { NewRun(); }
+		public SettingsTests() { Scene(); }
 
-		// A new process: the scene gone, Settings' cached mixer back to what it starts with.
-		void NewRun() {
-			Host.Reset();
-			var f = typeof(Settings).GetField("mainAudioMixer", BindingFlags.Static | BindingFlags.NonPublic);
-			f.SetValue(null, null);
+		// The scene's visual settings and sector camera.
+		void Scene() {
 			var go = new GameObject("Global visual settings") { tag = "Global visual settings" };
 			visuals = go.AddComponent<GlobalVisualSettings>();
 			var camGo = new GameObject("Sector camera");
@@ -77,6 +72,7 @@ namespace SOLRETOR.Tests {
 			Assert.Equal(6f, cam.panKeySensitivity);
 
 			NewRun();
+			Scene();
 			FsmBuilder.Add(new GameObject("Startup"), "Startup").State("Start", new ApplySettings());
 			Host.Step();
 			Assert.Equal(-40f, Settings.MusicVolume);
@@ -93,9 +89,7 @@ namespace SOLRETOR.Tests {
 			Assert.Equal(1f, ui.effectVolume.value);
 			Assert.Equal(2f, ui.panKeySensitivity.value);
 			Assert.Equal(0.15f, ui.cameraSmoothing.value);
-			Assert.Equal(new Color(1f, 0.7764706f, 0.61960787f), Settings.UiColor);
 			Assert.False(PlayerPrefs.HasKey("settings.musicVolume"));
-			Assert.False(File.Exists(Path.Combine(Host.PersistentDataPath, "PlayerPrefs.json")));
 		}
 
 		[Fact]

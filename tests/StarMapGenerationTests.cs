@@ -46,11 +46,7 @@ namespace SOLRETOR.Tests {
 			return go;
 		}
 
-		static PlayMakerFSM Run(params FsmStateAction[] actions) {
-			var f = FsmBuilder.Add(new GameObject("Generator"), "Generator").State("Run", actions);
-			Host.Step();
-			return f;
-		}
+		static PlayMakerFSM Run(params FsmStateAction[] actions) { return Run(new string[0], actions); }
 
 		static bool InEllipse(Vector2 p, float halfW, float halfH) {
 			return p.x * p.x / (halfW * halfW) + p.y * p.y / (halfH * halfH) <= 1.0001f;

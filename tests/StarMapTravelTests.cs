@@ -74,7 +74,6 @@ namespace SOLRETOR.Tests {
 		}
 
 		static T Ui<T>(string name) where T : Component { return new GameObject(name).AddComponent<T>(); }
-		static FsmEvent Ev(string name) { return FsmEvent.GetFsmEvent(name); }
 
 		// The star map's travel panel and its machine: info each frame; the warp button runs aim, pay, jump.
 		PlayMakerFSM Controls(GameObject target) {

@@ -31,12 +31,7 @@ namespace SOLRETOR.Tests {
 		static GameObject SlotOf(ModuleData m) { return m.transform.parent.gameObject; }
 
 		// Runs an action as a machine's start state; each named event leads to a state of its name.
-		static string Run(FsmStateAction action, params string[] events) {
-			var f = FsmBuilder.Add(new GameObject("Machine")).State("Run", action);
-			foreach (var e in events) f.State(e).Transition("Run", e, e);
-			Host.Step();
-			return f.ActiveStateName;
-		}
+		static string Run(FsmStateAction action, params string[] events) { return Run(events, action).ActiveStateName; }
 
 		static string Store(GameObject go) {
 			return Run(new AddToStorage { owner = Owner.Me, goToAdd = new FsmGameObject { Value = go },

@@ -14,7 +14,6 @@ using Context = SOLRETOR.PlaymakerAction.PlayerDataMonitor.Context;
 
 namespace SOLRETOR.Tests {
 	public class TutorialTests : GameTest {
-		static FsmEvent Ev(string name) { return FsmEvent.GetFsmEvent(name); }
 
 		// A tutorial step: the action's state, then "Done" (and "Other") on its events.
 		static PlayMakerFSM Step(FsmStateAction action, params string[] events) {
@@ -81,7 +80,6 @@ namespace SOLRETOR.Tests {
 		}
 
 		static Text Log() {
-			StarmapLogPanelUI.Clear();
 			var go = new GameObject("Log") { tag = "Starmap log panel" };
 			go.SetActive(false);
 			var text = go.AddComponent<StarmapLogPanelUI>().text = new GameObject("log text").AddComponent<Text>();
