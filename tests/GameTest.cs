@@ -53,6 +53,7 @@ namespace SOLRETOR.Tests {
 
 		public void Dispose() {
 			Host.Reset();
+			Directory.Delete(Host.PersistentDataPath, true);
 		}
 	}
 }
