@@ -417,6 +417,7 @@ namespace SOLRETOR.Tests {
 			var from = new GameObject("from").transform;
 			from.position = new Vector3(-30, 2, 0);
 			formation.ships = new[] { new IntviewBattleFormation.Ship { pos = pos, flyInFrom = from } };
+			enemy.Fsm.Variable(new FsmVector3("fly to pos"));
 			FsmBuilder.Add(new GameObject("Battle")).State("Place", new TakeFormation { intviewBattleFormation = formation, ships = new FsmArray { Values = new object[] { enemy.gameObject } } });
 			Activate(enemy);
 			Host.Step();

@@ -25,10 +25,17 @@ namespace SOLRETOR.Tests {
 			skin.questPrefab = Panel("Quest panel");
 		}
 
-		// A panel prefab of the UI skin: its machine stays open until the player's click sends "close".
+		// A panel prefab of the UI skin: its machine, with the variables the game's panel actions fill in, stays open until the player's click sends "close".
 		static PlayMakerFSM Panel(string tag, params FsmStateAction[] onOpen) {
 			var go = new GameObject(tag) { tag = tag };
 			var fsm = FsmBuilder.Add(go, tag).State("Open", onOpen).State("Closed").Transition("Open", "close", "Closed");
+			var vars = tag == "Quest panel" ? new NamedVariable[] { new FsmString("text") } : new NamedVariable[] { new FsmString("title"), new FsmString("text"),
+				new FsmObject("picture"), new FsmArray("choiceTexts"), new FsmBool("dontDoLargeBg"), new FsmInt("choiceResult") };
+			if (tag == "Results panel") vars = vars.Concat(new[] { "health", "fuel", "organics", "explosives", "exotics", "synthetics", "metals", "credits", "crew", "moduleCount", "repPoints" }
+				.Select(n => (NamedVariable)new FsmInt(n))).Concat(new NamedVariable[] { new FsmArray("crewmemberPool"), new FsmArray("modulePool"),
+				new FsmBool("module pool contains instances"), new FsmBool("module pool allow duplicates"), new FsmFloat("module dmg percent min"),
+				new FsmFloat("module dmg percent max"), new FsmBool("tutorial mode"), new FsmString("reason to display") }).ToArray();
+			foreach (var v in vars) fsm.Variable(v);
 			Host.MakeAsset(go);
 			return fsm;
 		}
@@ -220,7 +227,8 @@ namespace SOLRETOR.Tests {
 				new GameObject("Label").AddComponent<Text>().transform.SetParent(b.transform, false);
 				return (object)b;
 			}).ToArray();
-			skin.comchannelPrefab = FsmBuilder.Add(prefab, "Comchannel").State("Open").Variable(new FsmArray("buttons") { Values = buttons });
+			skin.comchannelPrefab = FsmBuilder.Add(prefab, "Comchannel").State("Open").Variable(new FsmArray("buttons") { Values = buttons })
+				.Variable(new FsmString("text")).Variable(new FsmObject("sprite"));
 			Host.MakeAsset(prefab);
 			var quest = Run(new ComchannelPanel {
 				text = "", altText = "Pirates hail you.", choiceTexts = new FsmString[] { "Pay", "Fight" }, choiceEvents = new[] { Ev("pay"), Ev("fight") }

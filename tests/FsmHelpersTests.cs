@@ -253,6 +253,7 @@ namespace SOLRETOR.Tests {
 			// DestroyGame clears the locks and the pause, tells every machine, and destroys the game's tagged objects.
 			FsmMutexes.SetOwner("shop", "Crew A");
 			Time.timeScale = 0;
+			FsmBuilder.Global(new FsmFloat("g starmap time scale") { Value = 0 });
 			var ship = new GameObject("Player ship") { tag = "Player ship" };
 			var keep = new GameObject("Keep");
 			var listener = FsmBuilder.Add(new GameObject("Listener")).State("Play").State("Gone").GlobalTransition("destroy game", "Gone");

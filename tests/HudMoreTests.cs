@@ -63,7 +63,8 @@ namespace SOLRETOR.Tests {
 		static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero); }
 
 		static PlayMakerFSM SelectionManager() {
-			return FsmBuilder.Add(new GameObject("Selection manager") { tag = "Selection manager" }, "Selection").State("Idle").State("One").GlobalTransition("g select one", "One");
+			return FsmBuilder.Add(new GameObject("Selection manager") { tag = "Selection manager" }, "Selection").State("Idle").State("One").GlobalTransition("g select one", "One")
+				.Variable(new FsmGameObject("select one arg"));
 		}
 		static object Arg(PlayMakerFSM sm) { return sm.FsmVariables.GetFsmGameObject("select one arg").Value; }
 
@@ -104,6 +105,7 @@ namespace SOLRETOR.Tests {
 			reactor.turnedOn = false;
 			reactor.gameObject.AddComponent<ResourceConsumer>().fuelConsumptionSpeed = 0.5f;
 			reactor.gameObject.AddComponent<ReactorModule>().powerCapacity = 3;
+			reactor.Fsm.Variable(new FsmFloat("ready points per reload"));
 			reactor.ReadyPointsPerReload = 120;
 			reactor.operatorSpots[0].assignedCrewmember = Crew();
 			var crew = new GameObject("Crew") { tag = "Crewmember" };

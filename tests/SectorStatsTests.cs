@@ -18,7 +18,10 @@ namespace SOLRETOR.Tests {
 
 		public SectorStatsTests() {
 			var panel = new GameObject("Sector summary") { tag = "Sector summary" };
-			FsmBuilder.Add(panel, "Summary").State("Open").State("Closed").Transition("Open", "close", "Closed");
+			FsmBuilder.Add(panel, "Summary").State("Open").State("Closed").Transition("Open", "close", "Closed")
+				.Variable(new FsmString("sectorTitle")).Variable(new FsmInt("sectorNumber")).Variable(new FsmFloat("missionDuration"))
+				.Variable(new FsmFloat("battlesSurvivedFloat")).Variable(new FsmFloat("shipsDestroyedFloat")).Variable(new FsmFloat("modulesFoundFloat"))
+				.Variable(new FsmFloat("planetsVisitedFloat")).Variable(new FsmFloat("repPointsFloat"));
 			Host.MakeAsset(panel);
 			new GameObject("UI skin").AddComponent<UISkin>().sectorSummaryPrefab = panel.GetComponent<PlayMakerFSM>();
 			stats = new GameObject("Sector stats") { tag = "Sector stats" }.AddComponent<SectorStats>();

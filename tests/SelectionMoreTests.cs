@@ -94,6 +94,7 @@ namespace SOLRETOR.Tests {
 		[Fact]
 		public void AShipItsModuleItsSlotAndAStarShowInteriorsOutlinesAndMarkersByHoverAndSelection() {
 			var gvs = new GameObject("Visual settings") { tag = "Global visual settings" }.AddComponent<GlobalVisualSettings>();
+			FsmBuilder.Global(new FsmBool("is dragging"));
 			// An enemy ship as its prefab holds it: interior and exterior sprites, an outline, a module and an empty slot inside.
 			var shipGo = new GameObject("Ship");
 			shipGo.SetActive(false);

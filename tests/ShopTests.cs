@@ -18,6 +18,12 @@ namespace SOLRETOR.Tests {
 		Text costInfo;
 		FsmInt amount;
 
+		// The globals the shop's parts read and write, as the project's globals asset holds them.
+		public ShopTests() {
+			FsmBuilder.Global(new FsmArray("g selection"));
+			FsmBuilder.Global(new FsmGameObject("cmd target GO"));
+		}
+
 		static T Ui<T>() where T : Component { return new GameObject(typeof(T).Name).AddComponent<T>(); }
 
 		static GameObject Child(string name, Transform parent, string tag = "Untagged") {

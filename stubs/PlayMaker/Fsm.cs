@@ -78,10 +78,10 @@ namespace HutongGames.PlayMaker {
 			return ownerDefault == null || ownerDefault.OwnerOption == OwnerDefaultOption.UseOwner ? GameObject : ownerDefault.GameObject.Value;
 		}
 
-		// During an action's call the transition waits until that action returns.
+		// During an action's call the transition waits until that action returns. A machine never woken or of an asset takes none.
 		void Take(FsmTransition t) {
 			Init();
-			if (t == null) return;
+			if (t == null || Owner == null || StandIns.Host.IsAsset(Owner.gameObject)) return;
 			if (running) { if (pending == null) pending = t; } else Run(t);
 		}
 
@@ -236,7 +236,8 @@ namespace HutongGames.PlayMaker {
 		public FsmState State { get; set; }
 		public GameObject Owner { get { return Fsm == null ? null : Fsm.GameObject; } }
 		public bool Finished { get; set; }
-		public bool Enabled { get; set; } = true;
+		[SerializeField] bool enabled = true;
+		public bool Enabled { get { return enabled; } set { enabled = value; } }
 		internal bool Entered;
 
 		public void Finish() { Finished = true; }

@@ -1,6 +1,5 @@
 // Stand-in for the state-machine plug-in's component: holds one Fsm and drives it from the engine's frame loop.
 using System.Collections.Generic;
-using System.Linq;
 using HutongGames.PlayMaker;
 using UnityEngine;
 
@@ -15,10 +14,6 @@ public class PlayMakerFSM : MonoBehaviour {
 	public string FsmName { get { return fsm.Name; } set { fsm.Name = value; } }
 	public FsmVariables FsmVariables { get { return fsm.Variables; } }
 	public string ActiveStateName { get { return fsm.ActiveStateName; } }
-	public FsmState[] FsmStates { get { return fsm.States; } }
-	public FsmEvent[] FsmEvents {
-		get { return fsm.States.SelectMany(s => s.Transitions).Concat(fsm.GlobalTransitions).Select(t => t.FsmEvent).Distinct().ToArray(); }
-	}
 
 	public void SendEvent(string eventName) { fsm.Event(eventName); }
 	public void SetState(string stateName) { fsm.SetState(stateName); }

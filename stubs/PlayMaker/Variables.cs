@@ -141,11 +141,7 @@ namespace HutongGames.PlayMaker {
 		T[] Of<T>() where T : NamedVariable { return all.Where(v => v.GetType() == typeof(T)).Cast<T>().ToArray(); }
 		void Put<T>(T[] vs) where T : NamedVariable { all.RemoveAll(v => v.GetType() == typeof(T)); all.AddRange(vs); }
 		T Find<T>(string name) where T : NamedVariable { return (T)all.FirstOrDefault(v => v.GetType() == typeof(T) && v.Name == name); }
-		T Get<T>(string name) where T : NamedVariable, new() {
-			var v = Find<T>(name);
-			if (v == null) { v = new T { Name = name }; all.Add(v); }
-			return v;
-		}
+		T Get<T>(string name) where T : NamedVariable, new() { return Find<T>(name) ?? new T { Name = name }; }
 
 		public NamedVariable[] GetAllNamedVariables() { return all.ToArray(); }
 		public NamedVariable[] GetNamedVariables(VariableType type) { return all.Where(v => v.VariableType == type).ToArray(); }
@@ -166,7 +162,7 @@ namespace HutongGames.PlayMaker {
 		public FsmEnum[] EnumVariables { get { return Of<FsmEnum>(); } set { Put(value); } }
 		public FsmArray[] ArrayVariables { get { return Of<FsmArray>(); } set { Put(value); } }
 
-		// Get... adds the variable when missing, so a write through it is kept; Find... answers null.
+		// Get... answers a new variable of that name when missing (not added: a write to it is lost); Find... answers null.
 		public FsmFloat GetFsmFloat(string name) { return Get<FsmFloat>(name); }
 		public FsmInt GetFsmInt(string name) { return Get<FsmInt>(name); }
 		public FsmBool GetFsmBool(string name) { return Get<FsmBool>(name); }

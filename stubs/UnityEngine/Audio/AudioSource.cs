@@ -48,7 +48,6 @@ namespace UnityEngine {
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { played.Add(new Played { clip = clip, volumeScale = volumeScale, oneShot = true }); }
 		public void Stop() { playing = paused = false; position = 0f; }
 		public void Pause() { Advance(); paused = true; }
-		public void UnPause() { since = Time.unscaledTime; paused = false; }
 
 		void Advance() {
 			float now = Time.unscaledTime;

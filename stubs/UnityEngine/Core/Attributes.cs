@@ -3,10 +3,7 @@ using System;
 
 namespace UnityEngine {
 	public class SerializeField : Attribute { }
-	public class HideInInspector : Attribute { }
 	public class ExecuteInEditMode : Attribute { }
-	public class DisallowMultipleComponent : Attribute { }
-	public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 	public class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public class RequireComponent : Attribute {

@@ -1,5 +1,4 @@
 // Stand-in for the engine's coroutine and yield instruction types; Host.Step resumes them.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -20,7 +19,6 @@ namespace UnityEngine {
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	// Pushed on the coroutine's stack like a nested routine: it waits a frame while keepWaiting.
 	public abstract class CustomYieldInstruction : IEnumerator {
@@ -33,16 +31,6 @@ namespace UnityEngine {
 		readonly float end;
 		public WaitForSecondsRealtime(float time) { end = Time.realtimeSinceStartup + time; }
 		public override bool keepWaiting { get { return Time.realtimeSinceStartup < end; } }
-	}
-	public sealed class WaitUntil : CustomYieldInstruction {
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-	public sealed class WaitWhile : CustomYieldInstruction {
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
 	}
 
 	// Loads finish at once.

@@ -42,15 +42,10 @@ namespace UnityEngine {
 
 	public static class Application {
 		public static string persistentDataPath { get { return Host.PersistentDataPath; } }
-		public static string dataPath { get { return AppDomain.CurrentDomain.BaseDirectory; } }
-		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static string version { get { return "1.0"; } }
 		public static string unityVersion { get { return "5.6.0f3"; } }
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static void OpenURL(string url) { Host.OpenedUrls.Add(url); }
-		public static void Quit() { }
 		// Nothing is drawn: the screenshot is an empty file.
 		public static void CaptureScreenshot(string filename, int superSize = 0) { File.WriteAllBytes(filename, new byte[0]); }
 	}
@@ -64,15 +59,9 @@ namespace UnityEngine {
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
 		public static void LogException(Exception exception, Object context) { LogException(exception); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		public static void Assert(bool condition, object message = null) { if (!condition) LogError("Assertion failed " + message); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
-		public static void Break() { }
 	}
 
 	// Kept in a JSON file in the persistent folder, written on every change.
@@ -94,7 +83,6 @@ namespace UnityEngine {
 		public static string GetString(string key, string defaultValue = "") { return Get(S.s, key, defaultValue); }
 		public static void SetInt(string key, int value) { Set(x => x.i, key, value); }
 		public static void SetFloat(string key, float value) { Set(x => x.f, key, value); }
-		public static void SetString(string key, string value) { Set(x => x.s, key, value); }
 		public static bool HasKey(string key) { return S.i.ContainsKey(key) || S.f.ContainsKey(key) || S.s.ContainsKey(key); }
 		public static void DeleteKey(string key) { S.i.Remove(key); S.f.Remove(key); S.s.Remove(key); Save(); }
 		public static void DeleteAll() { store = new Store(); Save(); }
@@ -150,7 +138,6 @@ namespace UnityEngine {
 		}
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest { asset = Load(path, typeof(T)) }; }
 		public static Object GetBuiltinResource(Type type, string path) { return Load(path, type); }
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 	}
 
 	// Hands on to Newtonsoft.Json, reading public fields and [SerializeField] ones.
@@ -170,10 +157,8 @@ namespace UnityEngine {
 			}
 		}
 		static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new Fields() };
-		public static string ToJson(object obj, bool prettyPrint = false) { return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings); }
 		public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, settings); }
 		public static object FromJson(string json, Type type) { return JsonConvert.DeserializeObject(json, type, settings); }
-		public static void FromJsonOverwrite(string json, object objectToOverwrite) { JsonConvert.PopulateObject(json, objectToOverwrite, settings); }
 	}
 
 	// A real HTTP GET, done when constructed.
@@ -209,7 +194,6 @@ namespace UnityEngine {
 			if (i < 0) { i = names.Count; names.Add(layerName); }
 			return i;
 		}
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Count ? names[layer] ?? "" : ""; }
 		public static int GetMask(params string[] layerNames) { return layerNames.Aggregate(0, (m, n) => m | 1 << NameToLayer(n)); }
 	}
 }

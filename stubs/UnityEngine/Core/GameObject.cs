@@ -82,7 +82,11 @@ namespace UnityEngine {
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return InChildren(type, includeInactive).ToArray(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return InChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
 		public Component GetComponentInParent(Type type) {
-			for (var t = tr; (object)t != null; t = t.parentT) { var c = t.go.GetComponent(type); if ((object)c != null) return c; }
+			for (var t = tr; (object)t != null; t = t.parentT) {
+				if (!t.go.activeInHierarchy) continue;
+				var c = t.go.GetComponent(type);
+				if ((object)c != null) return c;
+			}
 			return null;
 		}
 		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
@@ -96,7 +100,8 @@ namespace UnityEngine {
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
 			bool found = false;
-			foreach (var c in components.ToArray()) found |= Host.Send(c, methodName, value);
+			// An inactive object gets no messages; disabled components of an active one do.
+			if (activeInHierarchy) foreach (var c in components.ToArray()) found |= Host.Send(c, methodName, value);
 			if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
@@ -119,7 +124,6 @@ namespace UnityEngine {
 			return (object)t.parentT != null && PathMatch(t.parentT, p, i - 1);
 		}
 		public static GameObject FindGameObjectWithTag(string tag) { return Host.objects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return Host.objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
 	}
 
@@ -166,6 +170,7 @@ namespace UnityEngine {
 		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) {
+			if (!go.activeInHierarchy) { Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!"); return null; }
 			var c = new Coroutine { owner = this };
 			c.stack.Push(routine);
 			Host.coroutines.Add(c);
@@ -173,17 +178,10 @@ namespace UnityEngine {
 			return c;
 		}
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)Host.Call(this, methodName)); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in Host.coroutines) if (c.owner == this && c.stack.Contains(routine)) c.done = true; }
-		public void StopAllCoroutines() { foreach (var c in Host.coroutines) if (c.owner == this) c.done = true; }
 
 		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) {
 			Host.timers.Add(new Host.Timer { owner = this, method = methodName, due = Time.time + time, rate = repeatRate });
 		}
-		public void CancelInvoke() { Host.timers.RemoveAll(t => t.owner == this); }
-		public void CancelInvoke(string methodName) { Host.timers.RemoveAll(t => t.owner == this && t.method == methodName); }
-		public bool IsInvoking() { return Host.timers.Any(t => t.owner == this); }
-		public bool IsInvoking(string methodName) { return Host.timers.Any(t => t.owner == this && t.method == methodName); }
 	}
 }

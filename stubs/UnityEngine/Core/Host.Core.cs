@@ -36,11 +36,14 @@ namespace StandIns {
 			var go = asset as GameObject;
 			if ((object)go != null) MakeAsset(go);
 		}
+		// An asset is inert: its live behaviours get OnDisable (leaving the machine and event system lists); its timers go.
 		public static void MakeAsset(GameObject go) {
+			if (go.activeInHierarchy) Activate(go, false);
 			go.inScene = false;
 			objects.Remove(go);
 			foreach (var c in go.tr.children) MakeAsset(c.go);
 		}
+		internal static bool IsAsset(GameObject go) { return !go.tr.root.go.inScene; }
 
 		static partial void ResetInput();
 		static partial void ResetRender();
@@ -75,7 +78,7 @@ namespace StandIns {
 				foreach (var t in timers.ToArray()) {
 					if (Time.time < t.due) continue;
 					if (t.rate > 0) t.due += t.rate; else timers.Remove(t);
-					if (t.owner) Call(t.owner, t.method); else timers.Remove(t);
+					if (t.owner && !IsAsset(t.owner.go)) Call(t.owner, t.method); else timers.Remove(t);
 				}
 				Each(list, "LateUpdate");
 				// Rendering: each live camera's own components get OnPostRender.

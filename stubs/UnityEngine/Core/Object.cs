@@ -53,7 +53,7 @@ namespace UnityEngine {
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, false, position, rotation); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, false, position, rotation); }
 
-		// Copies the whole tree: every field of every component but [NonSerialized] ones; references into the tree point at the copies.
+		// Copies the whole tree: the serialized fields of every component; references into the tree point at the copies.
 		static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot) {
 			var src = original as GameObject ?? (original as Component)?.gameObject;
 			if ((object)src == null) {
@@ -103,8 +103,23 @@ namespace UnityEngine {
 			var l = new List<FieldInfo>();
 			for (var b = t; b != null && b != typeof(object); b = b.BaseType)
 				l.AddRange(b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-					.Where(f => !f.IsNotSerialized && (f.DeclaringType != typeof(Object) || f.Name == "objName")));
+					.Where(f => !f.IsNotSerialized && (f.DeclaringType != typeof(Object) || f.Name == "objName") && Serialized(f)));
 			return fieldCache[t] = l.ToArray();
+		}
+
+		// The engine's own types keep all their state; a script's field is serialized when public or [SerializeField],
+		// not readonly, and of a type the engine serializes (the plug-in stand-ins keep theirs in their own forms).
+		static bool Serialized(FieldInfo f) {
+			var d = f.DeclaringType;
+			if (d.Assembly == typeof(Object).Assembly && (d.Namespace ?? "").StartsWith("UnityEngine")) return true;
+			if (f.IsInitOnly || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) return false;
+			return d.Assembly == typeof(Object).Assembly || SerializedType(f.FieldType, true);
+		}
+		static bool SerializedType(Type t, bool container) {
+			if (t.IsArray) return container && t.GetArrayRank() == 1 && SerializedType(t.GetElementType(), false);
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return container && SerializedType(t.GetGenericArguments()[0], false);
+			return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+				|| t.IsValueType && t.Assembly == typeof(Object).Assembly || Serializable(t) && !t.IsGenericType;
 		}
 
 		static void CopyFields(object src, object dst, Dictionary<object, object> memo) {
@@ -117,15 +132,22 @@ namespace UnityEngine {
 		// False means: leave the copy's own value (delegates and classes the engine would not serialize).
 		static bool Map(object v, Dictionary<object, object> memo, out object r) {
 			r = v;
-			if (v == null || v is string || v is MemberInfo || v.GetType().IsValueType) return true;
+			if (v == null || v is string || v is MemberInfo) return true;
+			var t = v.GetType();
+			if (t.IsValueType) {
+				// A script's struct: its serialized fields, references into the tree remapped.
+				if (Plain(t)) return true;
+				r = Activator.CreateInstance(t);
+				CopyFields(v, r, memo);
+				return true;
+			}
 			object m;
 			if (memo.TryGetValue(v, out m)) { r = m; return true; }
 			if (v is Object) return true;
 			if (v is Delegate) return false;
-			var t = v.GetType();
 			if (t.IsArray) {
 				var a = (Array)v;
-				if (a.Rank > 1 || t.GetElementType().IsValueType) { memo[v] = r = a.Clone(); return true; }
+				if (a.Rank > 1 || t.GetElementType().IsValueType && Plain(t.GetElementType())) { memo[v] = r = a.Clone(); return true; }
 				var na = Array.CreateInstance(t.GetElementType(), a.Length);
 				memo[v] = r = na;
 				for (int i = 0; i < a.Length; i++) { object e; Map(a.GetValue(i), memo, out e); na.SetValue(e, i); }
@@ -148,6 +170,7 @@ namespace UnityEngine {
 			return true;
 		}
 
+		static bool Plain(Type t) { return t.IsPrimitive || t.IsEnum || t.Assembly == typeof(Object).Assembly || !Serializable(t); }
 		static bool Serializable(Type t) {
 			for (; t != null && !(t.Namespace ?? "").StartsWith("System"); t = t.BaseType)
 				if (t.IsDefined(typeof(SerializableAttribute), false)) return true;

@@ -49,7 +49,6 @@ namespace UnityEngine {
 		}
 		public Vector3 lossyScale { get { return (object)parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale); } }
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
@@ -87,16 +86,12 @@ namespace UnityEngine {
 			for (var t = this; (object)t != null; t = t.parentT) if (t == p) return true;
 			return false;
 		}
-		public int GetSiblingIndex() { return (object)parentT == null ? 0 : parentT.children.IndexOf(this); }
 		public void SetSiblingIndex(int index) {
 			if ((object)parentT == null) return;
 			var l = parentT.children;
 			l.Remove(this);
 			l.Insert(Mathf.Clamp(index, 0, l.Count), this);
 		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}
 

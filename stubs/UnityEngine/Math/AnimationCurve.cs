@@ -21,15 +21,6 @@ namespace UnityEngine {
 		}
 		public int length { get { return k.Count; } }
 		public Keyframe this[int i] { get { return k[i]; } }
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-		public int AddKey(Keyframe key) {
-			int i = 0;
-			while (i < k.Count && k[i].time < key.time) i++;
-			if (i < k.Count && k[i].time == key.time) return -1;
-			k.Insert(i, key); return i;
-		}
-		public void RemoveKey(int i) { k.RemoveAt(i); }
-		public int MoveKey(int i, Keyframe key) { k.RemoveAt(i); return AddKey(key); }
 		public float Evaluate(float t) {
 			// Clamped outside the keys; Hermite between two keys by their out/in tangents.
 			if (k.Count == 0) return 0f;
@@ -47,7 +38,5 @@ namespace UnityEngine {
 			float tan = t1 != t0 ? (v1 - v0) / (t1 - t0) : 0f;
 			return new AnimationCurve(new Keyframe(t0, v0, 0f, tan), new Keyframe(t1, v1, tan, 0f));
 		}
-		public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) { return new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1)); }
-		public static AnimationCurve Constant(float t0, float t1, float v) { return new AnimationCurve(new Keyframe(t0, v), new Keyframe(t1, v)); }
 	}
 }

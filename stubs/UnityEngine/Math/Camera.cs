@@ -7,7 +7,6 @@ namespace UnityEngine {
 		public bool orthographic = true;
 		public float orthographicSize = 5f, fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
 		public int cullingMask = -1;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public RenderTexture targetTexture;
 		Rect m_rect = new Rect(0, 0, 1, 1);
 
@@ -15,7 +14,6 @@ namespace UnityEngine {
 		public static Camera main { get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => Live(c) && c.tag == "MainCamera"); } }
 		public static Camera current { get { return null; } }
 		public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>().Where(Live).ToArray(); } }
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		float TargetW { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
 		float TargetH { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
@@ -27,7 +25,6 @@ namespace UnityEngine {
 			get { return new Rect(m_rect.x * TargetW, m_rect.y * TargetH, m_rect.width * TargetW, m_rect.height * TargetH); }
 			set { rect = new Rect(value.x / TargetW, value.y / TargetH, value.width / TargetW, value.height / TargetH); }
 		}
-		public int pixelWidth { get { return (int)Math.Round(pixelRect.width); } }
 		public int pixelHeight { get { return (int)Math.Round(pixelRect.height); } }
 		public float aspect { get { Rect p = pixelRect; return p.height > 0f ? p.width / p.height : 1f; } }
 
@@ -44,7 +41,6 @@ namespace UnityEngine {
 		public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
 		public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
 		public Ray ScreenPointToRay(Vector3 s) { s.z = nearClipPlane; return new Ray(ScreenToWorldPoint(s), transform.rotation * Vector3.forward); }
-		public Ray ViewportPointToRay(Vector3 v) { v.z = nearClipPlane; return new Ray(ViewportToWorldPoint(v), transform.rotation * Vector3.forward); }
 	}
 
 	public struct Resolution {
@@ -58,7 +54,6 @@ namespace UnityEngine {
 		internal static Resolution desktop = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
 		public static int width { get { return w; } }
 		public static int height { get { return h; } }
-		public static float dpi { get { return 96f; } }
 		public static bool fullScreen { get { return full; } set { full = value; } }
 		public static Resolution currentResolution { get { return full ? new Resolution { width = w, height = h, refreshRate = desktop.refreshRate } : desktop; } }
 		public static Resolution[] resolutions { get { return new[] { desktop }; } }

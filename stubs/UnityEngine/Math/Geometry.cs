@@ -59,12 +59,6 @@ namespace UnityEngine {
 		}
 		public void Encapsulate(Vector3 p) { SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p)); }
 		public void Encapsulate(Bounds o) { Encapsulate(o.min); Encapsulate(o.max); }
-		public void Expand(float amount) { m_e += new Vector3(amount, amount, amount) * 0.5f; }
-		public bool Intersects(Bounds o) {
-			Vector3 a = min, b = max, c = o.min, d = o.max;
-			return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
-		}
-		public Vector3 ClosestPoint(Vector3 p) { return Vector3.Max(min, Vector3.Min(max, p)); }
 		public static bool operator ==(Bounds a, Bounds b) { return a.m_c == b.m_c && a.m_e == b.m_e; }
 		public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
 		public bool Equals(Bounds o) { return m_c.Equals(o.m_c) && m_e.Equals(o.m_e); }

@@ -7,14 +7,14 @@ namespace StandIns {
 		static partial void ResetInput() {
 			Input.held.Clear(); Input.down.Clear(); Input.up.Clear();
 			Input.bHeld.Clear(); Input.bDown.Clear(); Input.bUp.Clear();
-			Input.axes.Clear(); Input.mouse = Vector3.zero; Input.scroll = Vector2.zero; Input.typed = "";
+			Input.axes.Clear(); Input.mouse = Vector3.zero; Input.scroll = Vector2.zero;
 			Screen.SetResolution(1024, 768, false);
 			Cursor.SetCursor(null, Vector2.zero, CursorMode.Auto); Cursor.visible = true; Cursor.lockState = CursorLockMode.None;
 			Physics2D.Reset();
 		}
 		static partial void EndInputFrame() {
 			Input.down.Clear(); Input.up.Clear(); Input.bDown.Clear(); Input.bUp.Clear();
-			Input.scroll = Vector2.zero; Input.typed = "";
+			Input.scroll = Vector2.zero;
 		}
 		static partial void PhysicsStep() { Physics2D.Step(Time.deltaTime); }
 
@@ -25,7 +25,6 @@ namespace StandIns {
 		public static void SetMousePosition(Vector3 p) { Input.mouse = p; }
 		public static void SetAxis(string name, float v) { Input.axes[name] = v; }
 		public static void SetMouseScroll(Vector2 d) { Input.scroll = d; }
-		public static void TypeText(string s) { Input.typed += s; }
 		public static Texture2D CursorTexture { get { return Cursor.texture; } }
 		public static Vector2 CursorHotspot { get { return Cursor.hotspot; } }
 		public static CursorMode CursorMode { get { return Cursor.mode; } }

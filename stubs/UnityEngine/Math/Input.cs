@@ -49,7 +49,6 @@ namespace UnityEngine {
 		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		internal static Vector3 mouse;
 		internal static Vector2 scroll;
-		internal static string typed = "";
 
 		// The engine's key names: "a", "1", "up", "left shift", "page up", "f1", "[1]", "mouse 0".
 		internal static KeyCode KeyOf(string name) {
@@ -73,18 +72,12 @@ namespace UnityEngine {
 		public static bool GetKey(string name) { return GetKey(KeyOf(name)); }
 		public static bool GetKeyDown(string name) { return GetKeyDown(KeyOf(name)); }
 		public static bool GetKeyUp(string name) { return GetKeyUp(KeyOf(name)); }
-		public static bool GetButton(string name) { return bHeld.Contains(name); }
-		public static bool GetButtonDown(string name) { return bDown.Contains(name); }
 		public static bool GetButtonUp(string name) { return bUp.Contains(name); }
 		public static bool GetMouseButton(int b) { return GetKey(KeyCode.Mouse0 + b); }
 		public static bool GetMouseButtonDown(int b) { return GetKeyDown(KeyCode.Mouse0 + b); }
 		public static bool GetMouseButtonUp(int b) { return GetKeyUp(KeyCode.Mouse0 + b); }
 		public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
-		public static float GetAxisRaw(string name) { float v = GetAxis(name); return v > 0f ? 1f : v < 0f ? -1f : 0f; }
 		public static Vector3 mousePosition { get { return mouse; } }
 		public static Vector2 mouseScrollDelta { get { return scroll; } }
-		public static bool anyKey { get { return held.Count > 0 || bHeld.Count > 0; } }
-		public static bool anyKeyDown { get { return down.Count > 0 || bDown.Count > 0; } }
-		public static string inputString { get { return typed; } }
 	}
 }

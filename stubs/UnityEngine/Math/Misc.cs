@@ -8,12 +8,7 @@ namespace UnityEngine {
 
 	public static class Gizmos {
 		public static Color color = Color.white;
-		public static Matrix4x4 matrix = Matrix4x4.identity;
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
-		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawSphere(Vector3 center, float radius) { }
 	}
 
 	public static class SystemInfo {
@@ -21,9 +16,6 @@ namespace UnityEngine {
 			try { return File.ReadAllLines(file).FirstOrDefault(l => l.StartsWith(key)); } catch (Exception) { return null; }
 		}
 		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-		public static string deviceModel { get { return Environment.MachineName; } }
-		public static string deviceName { get { return Environment.MachineName; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 		public static string processorType {
 			get {
 				string l = ProcLine("/proc/cpuinfo", "model name");

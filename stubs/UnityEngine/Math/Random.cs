@@ -33,7 +33,6 @@ namespace UnityEngine {
 		public static Vector3 onUnitSphere {
 			get { float z = value * 2f - 1f, a = value * 2f * Mathf.PI, r = Mathf.Sqrt(1f - z * z); return new Vector3(r * Mathf.Cos(a), r * Mathf.Sin(a), z); }
 		}
-		public static Vector3 insideUnitSphere { get { return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0); } }
 		public static Quaternion rotation {
 			get {
 				float u = value, a = value * 2f * Mathf.PI, b = value * 2f * Mathf.PI, p = Mathf.Sqrt(1f - u), q = Mathf.Sqrt(u);

@@ -33,13 +33,10 @@ namespace UnityEngine {
 			float d = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
 			return d < 1E-15f ? 0f : (float)Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
 		}
-		public static float SignedAngle(Vector2 from, Vector2 to) { return Angle(from, to) * Mathf.Sign(from.x * to.y - from.y * to.x); }
 		public static Vector2 ClampMagnitude(Vector2 v, float max) { return v.sqrMagnitude > max * max ? v.normalized * max : v; }
 		public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
 		public static Vector2 Min(Vector2 a, Vector2 b) { return new Vector2(Math.Min(a.x, b.x), Math.Min(a.y, b.y)); }
 		public static Vector2 Max(Vector2 a, Vector2 b) { return new Vector2(Math.Max(a.x, b.x), Math.Max(a.y, b.y)); }
-		public static Vector2 Perpendicular(Vector2 v) { return new Vector2(-v.y, v.x); }
-		public static Vector2 Reflect(Vector2 d, Vector2 n) { return d - 2f * Dot(d, n) * n; }
 		public static Vector2 SmoothDamp(Vector2 c, Vector2 t, ref Vector2 vel, float smoothTime) { return SmoothDamp(c, t, ref vel, smoothTime, Mathf.Infinity, Time.deltaTime); }
 		public static Vector2 SmoothDamp(Vector2 c, Vector2 t, ref Vector2 vel, float smoothTime, float maxSpeed) { return SmoothDamp(c, t, ref vel, smoothTime, maxSpeed, Time.deltaTime); }
 		public static Vector2 SmoothDamp(Vector2 c, Vector2 t, ref Vector2 vel, float smoothTime, float maxSpeed, float dt) {
@@ -86,7 +83,6 @@ namespace UnityEngine {
 		public Vector3 normalized { get { var v = this; v.Normalize(); return v; } }
 		public void Normalize() { float m = magnitude; if (m > 1E-05f) this /= m; else this = zero; }
 		public void Set(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public static float Magnitude(Vector3 v) { return v.magnitude; }
 		public static Vector3 Normalize(Vector3 v) { return v.normalized; }
 		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
@@ -101,15 +97,11 @@ namespace UnityEngine {
 			float d = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
 			return d < 1E-15f ? 0f : (float)Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
 		}
-		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis) { return Angle(from, to) * Mathf.Sign(Dot(axis, Cross(from, to))); }
 		public static Vector3 ClampMagnitude(Vector3 v, float max) { return v.sqrMagnitude > max * max ? v.normalized * max : v; }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		public void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
 		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
 		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
-		public static Vector3 Project(Vector3 v, Vector3 n) { float s = Dot(n, n); return s < Mathf.Epsilon ? zero : n * Dot(v, n) / s; }
-		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) { return v - Project(v, n); }
-		public static Vector3 Reflect(Vector3 d, Vector3 n) { return d - 2f * Dot(d, n) * n; }
 		public static Vector3 SmoothDamp(Vector3 c, Vector3 t, ref Vector3 vel, float smoothTime) { return SmoothDamp(c, t, ref vel, smoothTime, Mathf.Infinity, Time.deltaTime); }
 		public static Vector3 SmoothDamp(Vector3 c, Vector3 t, ref Vector3 vel, float smoothTime, float maxSpeed) { return SmoothDamp(c, t, ref vel, smoothTime, maxSpeed, Time.deltaTime); }
 		public static Vector3 SmoothDamp(Vector3 c, Vector3 t, ref Vector3 vel, float smoothTime, float maxSpeed, float dt) {
@@ -123,13 +115,6 @@ namespace UnityEngine {
 			Vector3 o = t + (change + temp) * exp;
 			if (Dot(goal - c, o - goal) > 0f) { o = goal; vel = dt > 0f ? (o - goal) / dt : zero; }
 			return o;
-		}
-		public static Vector3 RotateTowards(Vector3 c, Vector3 t, float maxRad, float maxMag) {
-			float cm = c.magnitude, tm = t.magnitude;
-			if (cm < 1E-05f || tm < 1E-05f) return MoveTowards(c, t, maxMag);
-			float ang = Angle(c, t) * Mathf.Deg2Rad, step = Math.Min(1f, maxRad / Math.Max(ang, 1E-06f));
-			Vector3 dir = Quaternion.Slerp(Quaternion.identity, Quaternion.FromToRotation(c, t), step) * (c / cm);
-			return dir * Mathf.MoveTowards(cm, tm, maxMag);
 		}
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }

@@ -65,7 +65,7 @@ namespace UnityEngine {
 	}
 
 	public abstract class Collider2D : Behaviour {
-		public bool isTrigger, usedByEffector;
+		public bool isTrigger;
 		public Vector2 offset;
 		internal abstract Shape2D Shape();
 		public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
@@ -77,7 +77,6 @@ namespace UnityEngine {
 
 	public class BoxCollider2D : Collider2D {
 		public Vector2 size = Vector2.one;
-		public float edgeRadius;
 		internal override Shape2D Shape() {
 			Vector2 h = size * 0.5f;
 			return Shape2D.Poly(World(offset - h), World(offset + new Vector2(h.x, -h.y)), World(offset + h), World(offset + new Vector2(-h.x, h.y)));
@@ -87,15 +86,5 @@ namespace UnityEngine {
 	public class CircleCollider2D : Collider2D {
 		public float radius = 0.5f;
 		internal override Shape2D Shape() { return Shape2D.Circle(World(offset), radius * ScaleR); }
-	}
-
-	public class PolygonCollider2D : Collider2D {
-		List<Vector2[]> paths = new List<Vector2[]> { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
-		public Vector2[] points { get { return GetPath(0); } set { SetPath(0, value); } }
-		public int pathCount { get { return paths.Count; } set { while (paths.Count > value) paths.RemoveAt(paths.Count - 1); while (paths.Count < value) paths.Add(new Vector2[0]); } }
-		public Vector2[] GetPath(int i) { return (Vector2[])paths[i].Clone(); }
-		public void SetPath(int i, Vector2[] p) { if (i >= paths.Count) pathCount = i + 1; paths[i] = (Vector2[])p.Clone(); }
-		public int GetTotalPointCount() { return paths.Sum(p => p.Length); }
-		internal override Shape2D Shape() { return new Shape2D { polys = paths.Select(p => p.Select(v => World(v + offset)).ToArray()).ToList() }; }
 	}
 }

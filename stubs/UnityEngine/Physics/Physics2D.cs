@@ -5,13 +5,12 @@ using System.Linq;
 
 namespace UnityEngine {
 	public static class Physics2D {
-		public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
+		public const int DefaultRaycastLayers = -5, AllLayers = -1;
 		public static Vector2 gravity = new Vector2(0f, -9.81f);
 		public static bool queriesHitTriggers = true, queriesStartInColliders = true;
-		static readonly HashSet<long> ignored = new HashSet<long>();
 		static HashSet<KeyValuePair<Collider2D, Collider2D>> touching = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
 
-		internal static void Reset() { gravity = new Vector2(0f, -9.81f); queriesHitTriggers = queriesStartInColliders = true; ignored.Clear(); touching.Clear(); }
+		internal static void Reset() { gravity = new Vector2(0f, -9.81f); queriesHitTriggers = queriesStartInColliders = true; touching.Clear(); }
 
 		static bool Live(Collider2D c) { return c != null && c.enabled && c.gameObject.activeInHierarchy; }
 		static IEnumerable<Collider2D> Candidates(int mask, float minDepth, float maxDepth) {
@@ -27,24 +26,14 @@ namespace UnityEngine {
 			Vector2 lo = Vector2.Min(a, b), hi = Vector2.Max(a, b);
 			return Shape2D.Poly(lo, new Vector2(hi.x, lo.y), hi, new Vector2(lo.x, hi.y));
 		}
-		static Shape2D Box(Vector2 p, Vector2 size, float angle) {
-			Quaternion q = Quaternion.Euler(0, 0, angle); Vector2 h = size * 0.5f;
-			Func<float, float, Vector2> at = (x, y) => p + (Vector2)(q * new Vector3(x, y, 0));
-			return Shape2D.Poly(at(-h.x, -h.y), at(h.x, -h.y), at(h.x, h.y), at(-h.x, h.y));
-		}
 
 		public static Collider2D OverlapPoint(Vector2 p, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) { return OverlapPointAll(p, mask, minDepth, maxDepth).FirstOrDefault(); }
 		public static Collider2D[] OverlapPointAll(Vector2 p, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) { return Overlap(Shape2D.Circle(p, 0f), mask, minDepth, maxDepth); }
 		public static int OverlapPointNonAlloc(Vector2 p, Collider2D[] results, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) { return Fill(OverlapPointAll(p, mask, minDepth, maxDepth), results); }
 		public static Collider2D OverlapCircle(Vector2 p, float r, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) { return OverlapCircleAll(p, r, mask, minDepth, maxDepth).FirstOrDefault(); }
 		public static Collider2D[] OverlapCircleAll(Vector2 p, float r, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) { return Overlap(Shape2D.Circle(p, r), mask, minDepth, maxDepth); }
-		public static int OverlapCircleNonAlloc(Vector2 p, float r, Collider2D[] results, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) { return Fill(OverlapCircleAll(p, r, mask, minDepth, maxDepth), results); }
-		public static Collider2D OverlapArea(Vector2 a, Vector2 b, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) { return OverlapAreaAll(a, b, mask, minDepth, maxDepth).FirstOrDefault(); }
 		public static Collider2D[] OverlapAreaAll(Vector2 a, Vector2 b, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) { return Overlap(Area(a, b), mask, minDepth, maxDepth); }
 		public static int OverlapAreaNonAlloc(Vector2 a, Vector2 b, Collider2D[] results, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) { return Fill(OverlapAreaAll(a, b, mask, minDepth, maxDepth), results); }
-		public static Collider2D OverlapBox(Vector2 p, Vector2 size, float angle, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) { return OverlapBoxAll(p, size, angle, mask, minDepth, maxDepth).FirstOrDefault(); }
-		public static Collider2D[] OverlapBoxAll(Vector2 p, Vector2 size, float angle, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) { return Overlap(Box(p, size, angle), mask, minDepth, maxDepth); }
-		public static int OverlapBoxNonAlloc(Vector2 p, Vector2 size, float angle, Collider2D[] results, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) { return Fill(OverlapBoxAll(p, size, angle, mask, minDepth, maxDepth), results); }
 
 		// Every collider along the ray within distance, nearest first; one that holds the origin is hit at distance 0.
 		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 dir, float distance = Mathf.Infinity, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) {
@@ -59,12 +48,6 @@ namespace UnityEngine {
 		}
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 dir, float distance = Mathf.Infinity, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) { return RaycastAll(origin, dir, distance, mask, minDepth, maxDepth).FirstOrDefault(); }
 		public static int RaycastNonAlloc(Vector2 origin, Vector2 dir, RaycastHit2D[] results, float distance = Mathf.Infinity, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) { return Fill(RaycastAll(origin, dir, distance, mask, minDepth, maxDepth), results); }
-		public static RaycastHit2D[] LinecastAll(Vector2 a, Vector2 b, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) {
-			float len = (b - a).magnitude;
-			return RaycastAll(a, b - a, len, mask, minDepth, maxDepth).Select(h => { h.fraction = len > 0f ? h.distance / len : 0f; return h; }).ToArray();
-		}
-		public static RaycastHit2D Linecast(Vector2 a, Vector2 b, int mask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity) { return LinecastAll(a, b, mask, minDepth, maxDepth).FirstOrDefault(); }
-		public static int LinecastNonAlloc(Vector2 a, Vector2 b, RaycastHit2D[] results, int mask = DefaultRaycastLayers) { return Fill(LinecastAll(a, b, mask), results); }
 
 		// A 3D ray against the 2D colliders: each collider is met on the plane of its own z, nearest first.
 		public static RaycastHit2D[] GetRayIntersectionAll(Ray ray, float distance = Mathf.Infinity, int mask = DefaultRaycastLayers) {
@@ -78,12 +61,7 @@ namespace UnityEngine {
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
-		public static RaycastHit2D GetRayIntersection(Ray ray, float distance = Mathf.Infinity, int mask = DefaultRaycastLayers) { return GetRayIntersectionAll(ray, distance, mask).FirstOrDefault(); }
 		public static int GetRayIntersectionNonAlloc(Ray ray, RaycastHit2D[] results, float distance = Mathf.Infinity, int mask = DefaultRaycastLayers) { return Fill(GetRayIntersectionAll(ray, distance, mask), results); }
-
-		static long Key(Collider2D a, Collider2D b) { long x = a.GetInstanceID(), y = b.GetInstanceID(); return x < y ? (x << 32) ^ (uint)y : (y << 32) ^ (uint)x; }
-		public static void IgnoreCollision(Collider2D a, Collider2D b, bool ignore = true) { if (ignore) ignored.Add(Key(a, b)); else ignored.Remove(Key(a, b)); }
-		public static bool GetIgnoreCollision(Collider2D a, Collider2D b) { return ignored.Contains(Key(a, b)); }
 
 		// One frame of physics: bodies move by their velocities, then trigger pairs (a trigger and a
 		// collider, one of them with a body) get OnTriggerEnter2D/Stay2D/Exit2D on both objects.
@@ -95,7 +73,7 @@ namespace UnityEngine {
 			for (int i = 0; i < all.Length; i++)
 				for (int j = i + 1; j < all.Length; j++) {
 					Collider2D a = all[i], b = all[j];
-					if (!(a.isTrigger || b.isTrigger) || GetIgnoreCollision(a, b)) continue;
+					if (!(a.isTrigger || b.isTrigger)) continue;
 					Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
 					if ((ra == null && rb == null) || ra == rb) continue;
 					if (shapes[a].Overlaps(shapes[b])) now.Add(new KeyValuePair<Collider2D, Collider2D>(a, b));

@@ -7,11 +7,10 @@ namespace UnityEngine {
 
 	public class Rigidbody2D : Component {
 		public Vector2 velocity;
-		public float angularVelocity, mass = 1f, drag, angularDrag = 0.05f, gravityScale = 1f, inertia = 1f;
+		public float angularVelocity, mass = 1f, drag, angularDrag = 0.05f, gravityScale = 1f;
 		public bool simulated = true, freezeRotation;
 		public RigidbodyType2D bodyType;
-		internal Vector2 force; internal float torque; bool sleeping;
-		public bool isKinematic { get { return bodyType == RigidbodyType2D.Kinematic; } set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; } }
+		internal Vector2 force; bool sleeping;
 		public Vector2 position {
 			get { return transform.position; }
 			set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
@@ -20,27 +19,22 @@ namespace UnityEngine {
 			get { return transform.eulerAngles.z; }
 			set { Vector3 e = transform.eulerAngles; transform.rotation = Quaternion.Euler(e.x, e.y, value); }
 		}
-		public void MovePosition(Vector2 p) { position = p; }
-		public void MoveRotation(float angle) { rotation = angle; }
 		public void AddForce(Vector2 f) { AddForce(f, ForceMode2D.Force); }
 		public void AddForce(Vector2 f, ForceMode2D mode) { if (mode == ForceMode2D.Impulse) velocity += f / mass; else force += f; sleeping = false; }
 		public void AddRelativeForce(Vector2 f) { AddRelativeForce(f, ForceMode2D.Force); }
 		public void AddRelativeForce(Vector2 f, ForceMode2D mode) { AddForce(Quaternion.Euler(0, 0, rotation) * f, mode); }
-		public void AddTorque(float t) { torque += t; sleeping = false; }
 		public void Sleep() { sleeping = true; }
 		public void WakeUp() { sleeping = false; }
-		public bool IsSleeping() { return sleeping; }
-		public bool IsAwake() { return !sleeping; }
 
 		// One integration step: forces and gravity change a dynamic body's velocity; velocities move the transform.
 		internal void Integrate(float dt) {
-			if (!simulated || bodyType == RigidbodyType2D.Static || sleeping) { force = Vector2.zero; torque = 0f; return; }
+			if (!simulated || bodyType == RigidbodyType2D.Static || sleeping) { force = Vector2.zero; return; }
 			if (bodyType == RigidbodyType2D.Dynamic) {
 				velocity += (force / mass + Physics2D.gravity * gravityScale) * dt;
 				velocity *= 1f / (1f + drag * dt);
-				if (!freezeRotation) angularVelocity = (angularVelocity + torque / inertia * Mathf.Rad2Deg * dt) / (1f + angularDrag * dt);
+				if (!freezeRotation) angularVelocity /= 1f + angularDrag * dt;
 			}
-			force = Vector2.zero; torque = 0f;
+			force = Vector2.zero;
 			if (velocity != Vector2.zero) position += velocity * dt;
 			if (angularVelocity != 0f && !freezeRotation) rotation += angularVelocity * dt;
 		}
@@ -49,17 +43,13 @@ namespace UnityEngine {
 	public struct ContactPoint2D {
 		public Vector2 point { get; set; }
 		public Vector2 normal { get; set; }
-		public float separation { get; set; }
 		public Collider2D collider { get; set; }
-		public Collider2D otherCollider { get; set; }
 		public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public class Collision2D {
 		public Collider2D collider { get; set; }
-		public Collider2D otherCollider { get; set; }
 		public ContactPoint2D[] contacts { get; set; }
-		public Vector2 relativeVelocity { get; set; }
 		public bool enabled { get; set; }
 		public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }

@@ -37,7 +37,6 @@ namespace UnityEngine {
 		}
 
 		public Color GetPixel(int x, int y) { return pixels[Wrap(y, height) * width + Wrap(x, width)]; }
-		public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 		public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, pixels.Length); }
 		public void Apply() { }

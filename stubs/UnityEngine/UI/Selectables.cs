@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI {
 	public struct SpriteState {
-		public Sprite highlightedSprite, pressedSprite, disabledSprite;
+		public Sprite highlightedSprite, pressedSprite;
 	}
 
 	public class Selectable : UIBehaviour {
@@ -112,8 +112,6 @@ namespace UnityEngine.UI {
 			}
 		}
 		public void RefreshShownValue() { if (captionText != null) captionText.text = options.Count > 0 ? options[Mathf.Clamp(val, 0, options.Count - 1)].text : ""; }
-		public void AddOptions(List<string> list) { foreach (var s in list) options.Add(new OptionData(s)); RefreshShownValue(); }
-		public void ClearOptions() { options.Clear(); val = 0; RefreshShownValue(); }
 	}
 
 	public class ScrollRect : UIBehaviour {
