@@ -30,11 +30,23 @@ namespace SOLRETOR {
 
 		float[] Speeds { get { return new[] { fuelConsumptionSpeed, organicsConsumptionSpeed, explosivesConsumptionSpeed, exoticsConsumptionSpeed, syntheticsConsumptionSpeed, metalsConsumptionSpeed }; } }
 
-		Ownership.Owner Owner {
-			get {
-				var o = GetCachedComponent<Ownership>(true) ?? GetCachedComponentInParent<Ownership>();
-				return o == null ? Ownership.Owner.None : o.GetOwner();
-			}
+		Ownership.Owner Owner { get { return OwnerOf(this); } }
+
+		// Shared with ResourceProducer: the owner of the component's object (or of a parent), the owner's six stores in
+		// the order of the speeds, and the info lines of nonzero speeds.
+		internal static Ownership.Owner OwnerOf(MonoBehaviourExtended c) {
+			var o = c.GetCachedComponent<Ownership>(true) ?? c.GetCachedComponentInParent<Ownership>();
+			return o == null ? Ownership.Owner.None : o.GetOwner();
+		}
+
+		internal static PlayerResource[] Stores(PlayerData pd) {
+			return new[] { pd.Fuel, pd.Organics, pd.Explosives, pd.Exotics, pd.Synthetics, pd.Metals };
+		}
+
+		internal static void AddSpeedsToInfoList(List<string> list, float[] speeds, string sign) {
+			string[] names = { "fuel", "organics", "explosives", "exotics", "synthetics", "metals" };
+			for (int i = 0; i < 6; i++)
+				if (speeds[i] != 0) list.Add(string.Format("{0}{1:0.0} {2}/minute", sign, speeds[i] * 60f, names[i]));
 		}
 
 		void Update() {
@@ -52,7 +64,7 @@ namespace SOLRETOR {
 			consumptionMultiplier = multiplier;
 			float[] speeds = Speeds;
 			PlayerData pd = PerFrameCache.FindPlayerData(Owner);
-			PlayerResource[] stores = pd == null ? null : new[] { pd.Fuel, pd.Organics, pd.Explosives, pd.Exotics, pd.Synthetics, pd.Metals };
+			PlayerResource[] stores = pd == null ? null : Stores(pd);
 			int[] take = new int[6];
 			for (int i = 0; i < 6; i++) {
 				take[i] = Mathf.FloorToInt(due[i] + speeds[i] * dt * multiplier);
@@ -71,10 +83,7 @@ namespace SOLRETOR {
 		}
 
 		public void AddToInfoList(List<string> list) {
-			string[] names = { "fuel", "organics", "explosives", "exotics", "synthetics", "metals" };
-			float[] speeds = Speeds;
-			for (int i = 0; i < 6; i++)
-				if (speeds[i] != 0) list.Add(string.Format("-{0:0.0} {1}/minute", speeds[i] * 60f, names[i]));
+			AddSpeedsToInfoList(list, Speeds, "-");
 		}
 
 		/// <summary>

@@ -25,12 +25,7 @@ namespace SOLRETOR {
 
 		float[] Speeds { get { return new[] { fuelProductionSpeed, organicsProductionSpeed, explosivesProductionSpeed, exoticsProductionSpeed, syntheticsProductionSpeed, metalsProductionSpeed }; } }
 
-		Ownership.Owner Owner {
-			get {
-				var o = GetCachedComponent<Ownership>(true) ?? GetCachedComponentInParent<Ownership>();
-				return o == null ? Ownership.Owner.None : o.GetOwner();
-			}
-		}
+		Ownership.Owner Owner { get { return ResourceConsumer.OwnerOf(this); } }
 
 		void Update() {
 			if (!comlpexSetup) Produce(Time.deltaTime, 1);
@@ -41,7 +36,7 @@ namespace SOLRETOR {
 			productionEfficiency = efficiency;
 			PlayerData pd = PerFrameCache.FindPlayerData(Owner);
 			if (pd == null) return;
-			PlayerResource[] stores = { pd.Fuel, pd.Organics, pd.Explosives, pd.Exotics, pd.Synthetics, pd.Metals };
+			PlayerResource[] stores = ResourceConsumer.Stores(pd);
 			float[] speeds = Speeds;
 			for (int i = 0; i < 6; i++) {
 				made[i] += speeds[i] * dt * efficiency;
@@ -54,10 +49,7 @@ namespace SOLRETOR {
 		}
 
 		public void AddToInfoList(List<string> list) {
-			string[] names = { "fuel", "organics", "explosives", "exotics", "synthetics", "metals" };
-			float[] speeds = Speeds;
-			for (int i = 0; i < 6; i++)
-				if (speeds[i] != 0) list.Add(string.Format("+{0:0.0} {1}/minute", speeds[i] * 60f, names[i]));
+			ResourceConsumer.AddSpeedsToInfoList(list, Speeds, "+");
 		}
 
 		/// <summary>
