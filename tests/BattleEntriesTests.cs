@@ -31,15 +31,7 @@ namespace SOLRETOR.Tests {
 		}
 
 		static GameObject ModulePrefab(Type type) {
-			var go = new GameObject(type.ToString()) { tag = "Module" };
-			FsmBuilder.Add(go, "Module");
-			var m = go.AddComponent<ModuleData>();
-			m.type = type;
-			m.maxHealth = m.health = 10;
-			m.operatorSpots = new CrewAssignmentSpot[0];
-			m.repairSpots = new CrewAssignmentSpot[0];
-			m.Ownership.SetOwner(Owner.Inherit);
-			return Prefab(go);
+			return Prefab(NewModule(null, type, 0).gameObject);
 		}
 
 		// A "Module slot root" as a ship prefab holds it: a "slot" creator and a "module" creator.

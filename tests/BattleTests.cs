@@ -23,9 +23,10 @@ namespace SOLRETOR.Tests {
 			return ship;
 		}
 
+		// A module under the ship (or a loose one with no ship, as a prefab holds it).
 		internal static ModuleData NewModule(Ship ship, Type type, float x, float y = 0) {
 			var go = new GameObject(type.ToString()) { tag = "Module" };
-			go.transform.SetParent(ship.transform, false);
+			go.transform.SetParent(ship == null ? null : ship.transform, false);
 			go.transform.localPosition = new Vector3(x, y, 0);
 			FsmBuilder.Add(go, "Module");
 			var m = go.AddComponent<ModuleData>();
