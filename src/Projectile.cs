@@ -27,7 +27,7 @@ namespace SOLRETOR {
 		private void Update() {
 			if (toBeDestroyed) return;
 			bool targetIsDestroyed = target == null;
-			bool sourceIsDestroyed = sourceModule == null && sourceCrew == null;
+			bool sourceIsDestroyed = sourceModule == null;
 			if (targetIsDestroyed || sourceIsDestroyed || TargetIsOutOfRange) {
 				Remove();
 				return;
@@ -85,27 +85,14 @@ namespace SOLRETOR {
 			Remove();
 		}
 
-		// The same damage as Beam's: a module source through DoDamageFromModule with a rising number, a crew source
-		// one point to the first crewmember, module or door found on the target.
+		// The same damage as Beam's from a module source, with a rising number. Only beams get a crew source
+		// (CrewAttacks), so a projectile has no crew branch.
 		private void DoDamage() {
-			if (sourceModule != null) {
-				ShootAtDamageDealer.DoDamageFromModule(sourceModule, target.gameObject, decidedResult, decidedDamage);
-				RisingText.FireAndForget(target.gameObject,
-					PlaymakerAction.DoDamage.DecidedResultToString(decidedResult, decidedDamage),
-					Color.red,
-					RisingText.Space.World);
-			}
-			if (sourceCrew != null) {
-				Crewmember targetCrew = target.gameObject.GetComponent<Crewmember>();
-				ModuleData targetModule = target.gameObject.GetComponent<ModuleData>();
-				Door targetDoor = target.gameObject.GetComponent<Door>();
-				if (targetCrew != null)
-					targetCrew.health--;
-				else if (targetModule != null)
-					targetModule.health--;
-				else if (targetDoor != null)
-					targetDoor.Health--;
-			}
+			ShootAtDamageDealer.DoDamageFromModule(sourceModule, target.gameObject, decidedResult, decidedDamage);
+			RisingText.FireAndForget(target.gameObject,
+				PlaymakerAction.DoDamage.DecidedResultToString(decidedResult, decidedDamage),
+				Color.red,
+				RisingText.Space.World);
 		}
 
 		private void Remove() {
