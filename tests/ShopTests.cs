@@ -239,6 +239,16 @@ namespace SOLRETOR.Tests {
 			Assert.Equal("Sell 125 fuel\nfor 250 credits", costInfo.text);
 			fsm.SendEvent("confirm");
 			Assert.Equal(new[] { 0, 325, 550 }, new[] { player.Fuel.Total, player.Credits, shop.fuelAvailable });
+
+			// Re-entering the panel restores a stored buy the credits still pay; one they no longer pay is walked down.
+			fsm.SendEvent("back");
+			sld.value = 0.2f;
+			Host.Step();
+			fsm.SendEvent("back");
+			Assert.Equal(40, amount.Value);
+			player.Credits = 100;
+			fsm.SendEvent("back");
+			Assert.Equal(33, amount.Value);
 		}
 
 		[Fact]

@@ -156,10 +156,10 @@ namespace SOLRETOR.PlaymakerAction {
 			
 			
 			// On entry the stored amount drives the slider; on later frames the slider drives the
-			// amount. The limits come from a zero-amount trial transaction first, because the
-			// slider mapping needs them.
+			// amount. The limits come from a trial transaction of the stored amount first, because
+			// the slider mapping needs them and the walk-down below needs its verdict.
 			if (firstTime) {
-				this.rtm.DoTransaction(shop, playerData, 0, true);
+				this.rtm.DoTransaction(shop, playerData, transactionAmount, true);
 				lastMaxCanBuy = rtm.maxCanBuy;
 				lastMaxCanSell = rtm.maxCanSell;
 				s.value = ResourceToSlider(transactionAmount, -lastMaxCanSell, lastMaxCanBuy);
