@@ -117,6 +117,7 @@ namespace SOLRETOR
             Vector3 p = transform.position;
             targetPosition.x = p.x;
             targetPosition.y = p.y;
+            targetPosition.z = p.z;
             targetZoom = targetCamera.orthographicSize;
 
             ReadGlobalSettings();
