@@ -38,7 +38,7 @@ public abstract class DistributionTestScript : MonoBehaviour {
 		info.transform.parent = transform;
 		info.transform.localPosition = new Vector3(0,0,0);
 
-		for (int i=min; i < max; i++) {
+		for (int i=min; i <= max; i++) {
 			float j = counts[i-min] + 1;
 			GameObject primi =  GameObject.CreatePrimitive(PrimitiveType.Cube);
 			primi.transform.parent = info.transform;

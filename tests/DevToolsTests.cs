@@ -226,10 +226,10 @@ namespace SOLRETOR.Tests {
 			Host.Step();
 			var graph = d.transform.GetChild(0);
 			Assert.Equal("Graph", graph.name);
-			Assert.Equal(50, graph.childCount);
+			Assert.Equal(51, graph.childCount);
 			var heights = Enumerable.Range(0, graph.childCount).Select(i => graph.GetChild(i).localScale.y).ToArray();
 			Assert.All(heights, h => Assert.True(h >= 1));
-			Assert.InRange(heights.Sum() - 50, 900, 1000);
+			Assert.InRange(heights.Sum() - 51, 900, 1000);
 			d.update = true;
 			Host.Step();
 			Assert.True(graph == null);
