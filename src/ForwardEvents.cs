@@ -12,20 +12,20 @@ public class ForwardEvents : MonoBehaviour {
 	public bool triggerExit2D = true;
 
 	void OnTriggerEnter2D(Collider2D other) {
-		if (Check()) {
+		if (triggerEnter2D && Check()) {
 			// DontRequireReceiver: a target without handlers raises no error.
 			target.SendMessage("OnTriggerEnter2D", other, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 
 	void OnTriggerStay2D(Collider2D other) {
-		if (Check()) {
+		if (triggerStay2D && Check()) {
 			target.SendMessage("OnTriggerStay2D", other, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 
 	void OnTriggerExit2D(Collider2D other) {
-		if (Check()) {
+		if (triggerExit2D && Check()) {
 			target.SendMessage("OnTriggerExit2D", other, SendMessageOptions.DontRequireReceiver);
 		}
 	}
