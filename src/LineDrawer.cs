@@ -46,7 +46,7 @@ namespace SOLRETOR
         /// </summary>
         void OnPostRender()
         {
-            if(enabled == false || material == null || lines == null) {
+            if(enabled == false || material == null || lines == null || lastFrameCount != Time.frameCount) {
                 return;
             }
 
