@@ -20,10 +20,6 @@ namespace SOLRETOR
                     pos.y = Mathf.Round(pos.y);
                 }
                 pos.z = 0;
-                // Makes the position relative to the screen centre, e.g. x 1000 on a 1920-wide
-                // screen becomes 40.
-                pos.x -= Screen.width / 2;
-                pos.y -= Screen.height / 2;
                 posTransform.position = pos;
                 // Resets rotation and scale every frame so the UI element never inherits any
                 // turning or scaling.

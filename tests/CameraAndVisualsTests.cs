@@ -294,7 +294,7 @@ namespace SOLRETOR.Tests {
 			// Size 5 on 1000x500: 50 pixels a unit, the centre at (500, 250).
 			Assert.Equal(new Vector3(560, 350, 7), link.transform.position);
 			Near(new Vector3(50.085f, 100, 0), local.transform.localPosition);
-			Near(new Vector3(50.085f, 100, 0), box.position);
+			Near(new Vector3(550.085f, 350, 0), box.position);
 			Assert.Equal(Vector3.one, box.localScale);
 			Assert.True(box.rotation == Quaternion.identity);
 		}
