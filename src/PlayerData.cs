@@ -245,9 +245,8 @@ namespace SOLRETOR
 				if (!haveLongRangeSensor) {
 					return 0.0f;
 				} else {
-					// Unlike the other figures, this line reads Ship.sectorRadarRangeAdd without a
-					// null check, so a sensor found with no ship present would throw.
-					return Ship.sectorRadarRangeAdd + Ship.Sum(m => (m != null && !m.IsPackedForStoring && m.Ownership.GetOwner() == owner && m.IsWorking), m => m.sectorRadarRangeAdd);
+					// As in the other figures, a missing ship contributes zero to the hull part.
+					return (Ship != null ? Ship.sectorRadarRangeAdd : 0) + Ship.Sum(m => (m != null && !m.IsPackedForStoring && m.Ownership.GetOwner() == owner && m.IsWorking), m => m.sectorRadarRangeAdd);
 				}
 			}
 		}
