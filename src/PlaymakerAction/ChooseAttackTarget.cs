@@ -88,10 +88,10 @@ public class ChooseAttackTarget : HutongGames.PlayMaker.FsmStateAction
 
             // prefer items that are closer
             float val = UnityEngine.Random.value;
-            // Squaring the random value concentrates results near zero; for example 0.3 gives
-            // 90000000, and the remainder by the enemy count then spreads across the list.
-            int range = (int) (val * val * 1000000000);
-            int idx = range % enemyModules.Count;
+            // Squaring the random value concentrates results near zero; scaling it by the enemy
+            // count then favours the closer enemies at the start of the list.
+            int range = (int) (val * val * enemyModules.Count);
+            int idx = Mathf.Min(range, enemyModules.Count - 1);
             enemyRnd = enemyModules[idx];
         }
         else
