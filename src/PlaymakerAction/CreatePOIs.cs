@@ -119,6 +119,10 @@ public class CreatePOIs : FsmStateAction {
 			LogError("No star pairs to place POIs in between, falling back to Random");
 			placement.Value = Placement.Random;
 		}
+		if((Placement)placement.Value == Placement.OnPOIs && pois.Length <= 0 && instances.Length > 0) {
+			LogError("No POIs to place POIs on, falling back to Random");
+			placement.Value = Placement.Random;
+		}
 		if((Placement)placement.Value == Placement.AroundStars
 			|| (Placement)placement.Value == Placement.AroundLeftmostStar
 			|| (Placement)placement.Value == Placement.AroundRightmostStar) {
