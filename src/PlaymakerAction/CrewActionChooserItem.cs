@@ -207,7 +207,7 @@ namespace SOLRETOR.PlaymakerAction
 
 			ModuleData.Type[] acceptedTypes = slot == null ? null : slot.acceptedModuleTypes;
 
-			if (slot.Ownership.GetOwner() == Ownership.Owner.Enemy) { return false; }
+			if (slot != null && slot.Ownership.GetOwner() == Ownership.Owner.Enemy) { return false; }
 
 			GameObject selectedGo = null;
 
