@@ -73,10 +73,11 @@ namespace SOLRETOR.PlaymakerAction
 
             if (avoidCongestion.Value)
             {
-                // Every crew member is included, the mover too, so its own earlier goal may mark
-                // the spot as taken.
-                IList<Crewmember> crews = PerFrameCache.FindCrewmembers((c) => true);
-                dest = AvoidOtherCrew(dest, crews as List<Crewmember>, navAgent.polyNav);
+                // Every crew member except the mover is included, so its own earlier goal does
+                // not mark the spot as taken.
+                List<Crewmember> crews = new List<Crewmember>(PerFrameCache.FindCrewmembers((c) => true));
+                crews.RemoveAll((c) => c.NavAgent == navAgent);
+                dest = AvoidOtherCrew(dest, crews, navAgent.polyNav);
             }
 
             navAgent.SetDestination(dest, Callback);
