@@ -29,9 +29,12 @@ namespace SOLRETOR.PlaymakerAction
         {
             foreach (Camera c in allCameras)
             {
-                // Every captured camera is enabled on exit, including ones that were disabled
-                // before loading began.
-                c.enabled = true;
+                // Every captured camera that still exists is enabled on exit, including ones that
+                // were disabled before loading began.
+                if (c != null)
+                {
+                    c.enabled = true;
+                }
             }
         }
     }
