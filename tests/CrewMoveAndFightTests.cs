@@ -219,6 +219,10 @@ namespace SOLRETOR.Tests {
 			Assert.Equal("found", Run(me.gameObject, new FindClosestFire { storeFirePos = pos, found = Ev("found"), notFound = Ev("none") }, "found", "none").ActiveStateName);
 			Assert.Equal(new Vector3(1.5f, 0.5f, 0), pos.Value);
 			Assert.Equal("none", Run(Holder(), new FindClosestFire { gameObject = Of(me.gameObject), feelRange = 0, found = Ev("found"), notFound = Ev("none") }, "found", "none").ActiveStateName);
+			// With no fire anywhere, notFound still goes out.
+			Object.Destroy(fire);
+			Host.Step();
+			Assert.Equal("none", Run(Holder(), new FindClosestFire { gameObject = Of(me.gameObject), found = Ev("found"), notFound = Ev("none") }, "found", "none").ActiveStateName);
 		}
 
 		[Fact]

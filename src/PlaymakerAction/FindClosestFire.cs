@@ -48,8 +48,7 @@ namespace SOLRETOR.PlaymakerAction
 		void DoIt()
 		{
 			var fires = PerFrameCache.FindFires();
-			// An event fires per fire, so the last fire checked decides the result, and no fires
-			// fire no event at all.
+			// The first fire with a point in range decides the result; otherwise notFound is sent.
 			foreach (var f in fires)
 			{
 				Vector3 firePos;
@@ -57,12 +56,10 @@ namespace SOLRETOR.PlaymakerAction
 				{
 					storeFirePos.Value = firePos;
 					Fsm.Event(found);
-				}
-				else
-				{
-					Fsm.Event(notFound);
+					return;
 				}
 			}
+			Fsm.Event(notFound);
 		}
 	}
 }
