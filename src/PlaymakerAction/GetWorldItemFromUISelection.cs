@@ -41,11 +41,12 @@ namespace SOLRETOR.PlaymakerAction
 
         void DoIt()
         {
-            // The three module outputs are cleared first, so none keeps an item from an earlier
+            // All four outputs are cleared first, so none keeps an item from an earlier
             // selection when nothing, or something else, is selected.
             storeStorageModuleGO.Value = null;
             storeLootModuleGO.Value = null;
             storeShopModuleGO.Value = null;
+            storeShopCrewPrefab.Value = null;
 
             var selected = EventSystem.current.currentSelectedGameObject;
 
