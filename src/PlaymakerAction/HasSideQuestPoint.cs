@@ -44,6 +44,7 @@ namespace SOLRETOR.PlaymakerAction
                 if (qp != null)
                 {
                     storeSideQuestPoint.Value = qp;                    
+                    storeIsActive.Value = qp.active;
                     if (qp.active)
                     {
                         Fsm.Event(yesEvent);
