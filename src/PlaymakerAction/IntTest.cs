@@ -40,9 +40,9 @@ namespace SOLRETOR.PlaymakerAction
 
         void Test()
         {
-            // Equality goes through a float compare. Within plus or minus 2^24 the conversion is
-            // exact, so it matches int1 == int2. Both or-equal outputs reuse it.
-            var isEqual = Mathf.Approximately((float)int1.Value, (float)int2.Value);
+            // Equality is an exact integer compare, int1 == int2.
+            // Both or-equal outputs reuse it.
+            var isEqual = int1.Value == int2.Value;
             storeGreaterThan.Value = int1.Value > int2.Value;
             storeGreaterThanOrEqual.Value = int1.Value > int2.Value || isEqual;
             storeLessThan.Value = int1.Value < int2.Value;
