@@ -50,6 +50,8 @@ namespace SOLRETOR.PlaymakerAction
                     }
                 }
                 
+                storeResult.Value = found;
+
                 if (found)
                 {                    
                     Fsm.Event(yesEvent);                    
