@@ -78,8 +78,6 @@ namespace SOLRETOR.PlaymakerAction
             TtyEffectControls.effectVisible = lastTtyEffectsVisible;
             Time.timeScale = lastTimeScale;            
             
-            TtyEffectControls.effectVisible = true;
-
             DestroyIfPresent.Do(SOLRETOR.UI.UISkin.Instance.choicePrefab);
 
         }
