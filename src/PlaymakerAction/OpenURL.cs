@@ -19,6 +19,7 @@ public class OpenURL : FsmStateAction
     public override void OnEnter()
     {
         Application.OpenURL(url.Value);
+        Finish();
     }
 }
 }
