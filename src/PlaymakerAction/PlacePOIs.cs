@@ -96,6 +96,12 @@ namespace SOLRETOR.PlaymakerAction
             }
 
 
+            if ((Placement) placement.Value == Placement.OnPOIs && pois.Length <= 0 && placedPOIs.Length > 0)
+            {
+                LogError("No POIs to place POIs on, falling back to Random");
+                placement.Value = Placement.Random;
+            }
+
             int poisThatNeedRelocating = 0;
 
             switch ((Placement) placement.Value)
@@ -234,7 +240,7 @@ namespace SOLRETOR.PlaymakerAction
                     for (int i = 0; i < placedPOIs.Length; i++)
                     {
                         // The POIs are stacked exactly on a random existing POI with no distance
-                        // check. If no object is tagged POI, the indexing throws.
+                        // check. If no object is tagged POI, the fallback above switches to Random.
                         var star = pois[UnityEngine.Random.Range(0, pois.Length)];
 
                         SetParent(placedPOIs[i], star);
