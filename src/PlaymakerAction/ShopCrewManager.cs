@@ -74,6 +74,7 @@ namespace SOLRETOR.PlaymakerAction
       if (sho == null || !sho.crewStation)
       {
         ClearUIGrid();
+        lastGridElementCount = -1;
         UpdatePanelVisibility(false);
         return;
       }
@@ -228,9 +229,9 @@ namespace SOLRETOR.PlaymakerAction
         el.avatarHead.enabled = false;
       }
 
-      // Without worldPositionStays false, SetParent keeps the world transform, so layout may
-      // differ from ShopItemManager which resets scale.
-      go.transform.SetParent(uiGrid.Value.transform);
+      // With worldPositionStays false, SetParent keeps the local transform, so layout matches
+      // ShopItemManager which resets scale.
+      go.transform.SetParent(uiGrid.Value.transform, false);
     }   
   }
 }
