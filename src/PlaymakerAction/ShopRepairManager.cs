@@ -139,7 +139,8 @@ namespace SOLRETOR.PlaymakerAction {
             // credits.
             if (warningIcon.Value != null) warningIcon.Value.SetActive(!rtm.canBuy);
 
-            (confirmButton.Value as Button).interactable = rtm.canBuy && buyAmount > 0;
+            var cb = confirmButton.Value as Button;
+            if (cb!=null) cb.interactable = rtm.canBuy && buyAmount > 0;
 
             var c = oneHealthRepairCostInfo.Value as Text;
             if (c!=null) {
