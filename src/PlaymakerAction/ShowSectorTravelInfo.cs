@@ -206,7 +206,7 @@ namespace SOLRETOR.PlaymakerAction
 		{
 			if (cheapestWorkingWarp != null) {
 				var loadBarGroup = this.loadBarGroup.Value;
-				if (!loadBarGroup.activeSelf) {
+				if (loadBarGroup != null && !loadBarGroup.activeSelf) {
 					loadBarGroup.SetActive(true);
 				}
 				
@@ -233,7 +233,7 @@ namespace SOLRETOR.PlaymakerAction
 							readyPts / curOps);
 					}
 				}
-			} else if (this.loadBarGroup.Value.activeSelf) {
+			} else if (this.loadBarGroup.Value != null && this.loadBarGroup.Value.activeSelf) {
 				this.loadBarGroup.Value.SetActive(false);
 			}
 		}
@@ -261,7 +261,9 @@ namespace SOLRETOR.PlaymakerAction
 			}
 			
 			var btn = this.warpButton.Value as Button;
-			btn.interactable = warpButtonInteractable;
+			if (btn != null) {
+				btn.interactable = warpButtonInteractable;
+			}
 		}
 	}
 }
