@@ -90,12 +90,11 @@ namespace SOLRETOR {
             // Selling uses the sell price and gives a negative cost: selling 10 at price 2 gives
             // -20, so credits rise by 20.
             costCredits = transactionAmount * (transactionAmount < 0 ? shopSellPrice : shopBuyPrice);
-            // canSell is always true, so with simulate false every call goes ahead, including
-            // amount 0 and amounts beyond maxCanBuy or maxCanSell.
-            canSell = true;
-            // Buying needs a positive amount and enough credits; with 300 credits at price 3, up
-            // to 100 units.
-            canBuy = transactionAmount > 0 && buyerCredits >= costCredits;
+            // Selling needs an amount of zero or less whose size is at most maxCanSell.
+            canSell = transactionAmount <= 0 && transactionAmount >= -maxCanSell;
+            // Buying needs a positive amount within maxCanBuy and enough credits; with 300 credits
+            // at price 3, credits allow up to 100 units.
+            canBuy = transactionAmount > 0 && transactionAmount <= maxCanBuy && buyerCredits >= costCredits;
             completed = false;
 
             if (!simulate) {

@@ -239,6 +239,10 @@ namespace SOLRETOR.Tests {
 			Assert.Equal("Sell 125 fuel\nfor 250 credits", costInfo.text);
 			fsm.SendEvent("confirm");
 			Assert.Equal(new[] { 0, 325, 550 }, new[] { player.Fuel.Total, player.Credits, shop.fuelAvailable });
+			// With nothing left to sell, the stored sell is walked down on re-entry and a second confirm pays nothing.
+			fsm.SendEvent("back");
+			fsm.SendEvent("confirm");
+			Assert.Equal(new[] { 0, 325, 550 }, new[] { player.Fuel.Total, player.Credits, shop.fuelAvailable });
 
 			// Re-entering the panel restores a stored buy the credits still pay; one they no longer pay is walked down.
 			fsm.SendEvent("back");
