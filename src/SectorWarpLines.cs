@@ -61,6 +61,8 @@ namespace SOLRETOR
             if(!playerSysRoot || !wr || wr.warpMap == null)
             {
                 ClearAll();
+                directConnsVisualized = null;
+                otherConnsVisualized = null;
                 return;
             }
 
@@ -104,9 +106,9 @@ namespace SOLRETOR
                 }
             }
             
-            // Stores the sequence itself, not a copy, so a lazily evaluated query is re-evaluated
+            // Stores a copy of the sequence, so a lazily evaluated query is not re-evaluated
             // on the next comparison.
-            existing = current;
+            existing = current.ToList();
         }
 
         static void CreateLineRendererFor(Edge<GameObject> conn, Transform parent, LineRenderer lineProto)
