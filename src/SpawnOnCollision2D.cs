@@ -75,10 +75,10 @@ namespace SOLRETOR {
 					go.transform.rotation = Quaternion.Euler(0, 0, Random.value * 360f);
 					break;
 				case Rotation.CollisionNormal:
-					// Vector2.Angle gives an unsigned angle of 0..180, so the normal's direction
-					// below the x-axis is lost; the angle is then doubled.
-					var angle = Vector2.Angle(new Vector2(1, 0), collision.contacts[0].normal);
-					go.transform.rotation = Quaternion.Euler(0, 0, angle + angle);
+					// Signed angle of the normal from the x-axis, in degrees.
+					var normal = collision.contacts[0].normal;
+					var angle = Mathf.Atan2(normal.y, normal.x) * Mathf.Rad2Deg;
+					go.transform.rotation = Quaternion.Euler(0, 0, angle);
 					break;
 			}
 
