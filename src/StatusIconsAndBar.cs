@@ -101,10 +101,6 @@ namespace SOLRETOR
 					bar.gameObject.SetActive(false);
 				}
 			}
-
-			// This runs on every path, so the bar always ends the frame inactive whatever the
-			// branches above set.
-			bar.gameObject.SetActive(false);
 		}
 	}
 }

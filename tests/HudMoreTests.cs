@@ -313,20 +313,20 @@ namespace SOLRETOR.Tests {
 			IntviewCamera();
 			Host.Step();
 			Assert.True(hud.canvas.gameObject.activeSelf);
-			Assert.Equal("11100110110000", state());
+			Assert.Equal("11101110110000", state());
 			Assert.Equal(new Vector3(1, 0, 1), v.healthBar.localScale);
 			m.operatorSpots[0].assignedCrewmember = Crew();
 			m.IsPowered = true;
 			ship.shield = null;
 			ship.Health = 12;
 			Host.Step();
-			Assert.Equal("10000000010100 READY", state());
+			Assert.Equal("10001000010100 READY", state());
 			Assert.Equal("12/10  1", hud.health.text + " " + hud.shield.text + " " + hud.healthBar.fillAmount);
 			Assert.False(hud.shieldGroup.activeSelf);
 			m.health = 4; ready.Value = 5; m.turnedOn = false; m.IsPowered = false;
 			ship.GetComponent<Ownership>().SetOwner(Owner.Me);
 			Host.Step();
-			Assert.Equal("10100111010011", state());
+			Assert.Equal("10101111010011", state());
 			Assert.Equal(new Vector3(1, 0.6f, 1), v.healthBar.localScale);
 			Assert.Equal(new Vector3(0.5f, 1, 1), v.readynessBar.localScale);
 			Assert.False(hud.canvas.gameObject.activeSelf); // not for my own ship
