@@ -52,8 +52,8 @@ namespace SOLRETOR
 
 		public void Restart()
 		{
-			// Throws when text is null, because Length is read before any null check.
-			charsShown = animate ? 0 : text.Length;
+			// A null text shows no characters.
+			charsShown = animate || text == null ? 0 : text.Length;
 			startTime = this.timeToLiveIsRealtime ? Time.unscaledTime : Time.time;
 			charTimer = 0f;
 		}
