@@ -46,7 +46,7 @@ namespace SOLRETOR.UI {
     #endregion
 
     /// <summary>
-    /// An existing id keeps its GameObjects and only gets new endpoints, colour and label text.
+    /// An existing id keeps its GameObjects and only gets new endpoints, colour, label text and value mode.
     /// Sprite is reset to farMarker until the next position update.
     /// </summary>
     public void Add(string id, Transform from, Transform to, Color color, string text, GotoMarker.Value value) {
@@ -56,6 +56,8 @@ namespace SOLRETOR.UI {
         MarkerData md = markerDataDict[id];
         md.from = from;
         md.to = to;
+        md.text = text;
+        md.value = value;
         img = md.markerRT.GetComponent<Image>();
         txt = md.markerRT.GetComponentInChildren<Text>();
       }
