@@ -72,6 +72,15 @@ namespace SOLRETOR.UI
 
 			if(repopulate)
 			{
+				foreach(var oldItem in this.items)
+				{
+					var oldTexture = oldItem != null ? oldItem.slotCameraImage.texture as RenderTexture : null;
+					if(oldTexture != null)
+					{
+						oldItem.slotCameraImage.texture = null;
+						GameObject.Destroy(oldTexture);
+					}
+				}
 				this.items.Clear();
 
 				foreach(Transform item in this.itemContainer.transform)
