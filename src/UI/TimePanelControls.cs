@@ -44,18 +44,18 @@ namespace SOLRETOR.UI
 			playButton.onClick.AddListener(PlayClicked);
 			fastForwardButton.onClick.AddListener(FastForwardClicked);
 
-			// The unpressed sprite is captured once on enable; the pressed sprite from the
+			// The unpressed sprite is captured on first enable; the pressed sprite from the
 			// button's sprite state is then shown as a persistent highlight for the current speed.
-			pauseNormalSprite = pauseButton.GetComponent<Image>().sprite;
+			if (pauseNormalSprite == null) pauseNormalSprite = pauseButton.GetComponent<Image>().sprite;
 			pausePressedSprite = pauseButton.spriteState.pressedSprite;
 
-			slowMotionNormalSprite = slowMotionButton.GetComponent<Image>().sprite;
+			if (slowMotionNormalSprite == null) slowMotionNormalSprite = slowMotionButton.GetComponent<Image>().sprite;
 			slowMotionPressedSprite = slowMotionButton.spriteState.pressedSprite;
 
-			playNormalSprite = playButton.GetComponent<Image>().sprite;
+			if (playNormalSprite == null) playNormalSprite = playButton.GetComponent<Image>().sprite;
 			playPressedSprite = playButton.spriteState.pressedSprite;
 
-			fastForwardNormalSprite = fastForwardButton.GetComponent<Image>().sprite;
+			if (fastForwardNormalSprite == null) fastForwardNormalSprite = fastForwardButton.GetComponent<Image>().sprite;
 			fastForwardPressedSprite = fastForwardButton.spriteState.pressedSprite;
 
 			lastTimeScale = Time.timeScale; // prevent showing "play" button but actually running at some other (non-real-time) speed when loading a game.
