@@ -103,9 +103,6 @@ public class ChoicePanel : HutongGames.PlayMaker.FsmStateAction
         TimePanelControls.ControlsDisabled = false;
         TtyEffectControls.effectVisible = lastTtyEffectsVisible;
         Time.timeScale = lastTimeScale;
-        // This runs after the saved visibility is restored, so effects always end up visible after
-        // the dialog.
-        TtyEffectControls.effectVisible = true;
 
         DestroyIfPresent.Do<PlayMakerFSM>(UISkin.Instance.choicePrefab);
     }
