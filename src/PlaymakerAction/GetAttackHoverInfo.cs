@@ -65,9 +65,9 @@ namespace SOLRETOR.PlaymakerAction
 				if (selectedModuleData.type == ModuleData.Type.Weapon)
 				if (selectedModuleData.Ownership.GetOwner() != targetOwnership.GetOwner())
 				{
-					float hitChance, critPercent, variance;
+					float hitChance, deflectChance, critChance;
 					int damage;
-					DecideOutcome.CalcChances(out hitChance, out critPercent, out variance, out damage, selectedModuleData, hoveredGo.Value);
+					DecideOutcome.CalcChances(out hitChance, out deflectChance, out critChance, out damage, selectedModuleData, hoveredGo.Value);
 
 					var global = GlobalVisualSettings.Instance;
 					// Without settings, the white texture is sampled. Without a specter, the color
@@ -88,9 +88,9 @@ namespace SOLRETOR.PlaymakerAction
 					// The format rounds to a whole percent, so 0.756 shows as "76%".
 					storeHitPercentText.Value = string.Format("{0:0}%", hitChance * 100.0f);
 					storeDamageText.Value = damage.ToString();
-					// The critical text is hitChance times variance. For example, 0.8 and 0.25
+					// The critical text is hitChance times critChance. For example, 0.8 and 0.25
 					// give "20.0%".
-					storeCriticalPercentText.Value = string.Format("{0:0.0}%", hitChance * variance * 100.0f);
+					storeCriticalPercentText.Value = string.Format("{0:0.0}%", hitChance * critChance * 100.0f);
 					storeShouldShow.Value = true;
 					return;
 				}
