@@ -336,7 +336,7 @@ namespace SOLRETOR.Tests {
 			Assert.True(names.Any(n => n.StartsWith("Nem") || n.EndsWith("sis")));
 		}
 
-		// Issue 6: three clusters far apart with nearest-neighbour links only; the map joins them, reusing the rules' graph.
+		// Three clusters far apart with nearest-neighbour links only; the map joins them, reusing the rules' graph.
 		[Fact]
 		public void CreateWarpMapLetsEveryStarReachEveryOtherAcrossClusters() {
 			var rules = new GameObject("World rules") { tag = "World rules" }.AddComponent<WorldRules>();
