@@ -157,8 +157,8 @@ namespace SOLRETOR
                         {
                             // Inner points are evenly spaced between the two extents, e.g. 6
                             // points give t = 0, 1/3, 2/3, 1 for points 1..4.
-                            float optimalTime = (float)(j - 1) / (float)(pc - 3);
-                            lineRenderer.SetPosition(j, Vector3.Lerp(extent1, extent2, optimalTime));
+                            float lerpFraction = (float)(j - 1) / (float)(pc - 3);
+                            lineRenderer.SetPosition(j, Vector3.Lerp(extent1, extent2, lerpFraction));
                         }
                     }
 

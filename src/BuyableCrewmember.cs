@@ -129,10 +129,10 @@ namespace SOLRETOR
                 PlayMakerFSM fsm = GetCachedComponent<PlayMakerFSM>(isStatic: true);
                 if (fsm != null)
                 {
-                    HutongGames.PlayMaker.FsmGameObject var = fsm.FsmVariables.FindFsmGameObject("initial move to target");
-                    if (var != null)
+                    HutongGames.PlayMaker.FsmGameObject moveToTargetVar = fsm.FsmVariables.FindFsmGameObject("initial move to target");
+                    if (moveToTargetVar != null)
                     {
-                        var.Value = moveToTarget.gameObject;
+                        moveToTargetVar.Value = moveToTarget.gameObject;
                     }
                     fsm.SendEvent("assign to ship");
                 }

@@ -19,30 +19,30 @@ namespace SOLRETOR
 			if (t == null)
 				t = transform;
 
-			Transform guard = null;
+			Transform sourceTransform = null;
 
 			// An inactive or missing source leaves this transform unchanged.
 			if (source != null && source.activeInHierarchy)
-				guard = source.transform;
+				sourceTransform = source.transform;
 
-			if (guard == null)
+			if (sourceTransform == null)
 				return;
 
 			if (localPosition)
-				t.localPosition = guard.localPosition;
+				t.localPosition = sourceTransform.localPosition;
 
 			// World position runs after local position, so it wins when both are set.
 			if (position)
-				t.position = guard.position;
+				t.position = sourceTransform.position;
 
 			if (localRotation)
-				t.localRotation = guard.localRotation;
+				t.localRotation = sourceTransform.localRotation;
 
 			if (rotation)
-				t.rotation = guard.rotation;
+				t.rotation = sourceTransform.rotation;
 
 			if (localScale)
-				t.localScale = guard.localScale;
+				t.localScale = sourceTransform.localScale;
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace SOLRETOR
 
         private ModuleData Module => this.GetCachedComponentInParent<ModuleData>();
 
-        private CrewAssignmentSpot AssignemntSpot => this.GetCachedComponent<CrewAssignmentSpot>();
+        private CrewAssignmentSpot AssignmentSpot => this.GetCachedComponent<CrewAssignmentSpot>();
 
         /// <summary>
         /// True when the owner has no player data. Otherwise the owner needs at least organicsPerHp
@@ -41,7 +41,7 @@ namespace SOLRETOR
 
         private void UpdateData()
         {
-            var hasAssignedCrewmember = this.AssignemntSpot.assignedCrewmember != null;
+            var hasAssignedCrewmember = this.AssignmentSpot.assignedCrewmember != null;
             if (hasAssignedCrewmember)
             {
                 var hasModule = this.Module != null && this.Module.Healthy && this.Module.IsPowered;
@@ -49,7 +49,7 @@ namespace SOLRETOR
                 {
                     if (hasModule)
                     {
-                        var crewmember = this.AssignemntSpot.assignedCrewmember;
+                        var crewmember = this.AssignmentSpot.assignedCrewmember;
                         var medbay = this.Module.Medbay;
                         // Should we heal?
                         if (this.timer >= medbay.secondsPerHp)
@@ -81,7 +81,7 @@ namespace SOLRETOR
 
                         // Marks the assignment done once health reaches max, so the spot can
                         // release the crewmember.
-                        this.AssignemntSpot.assignmentDoneFlag = (crewmember.health >= crewmember.maxHealth);
+                        this.AssignmentSpot.assignmentDoneFlag = (crewmember.health >= crewmember.maxHealth);
                         // Time only accumulates while a crewmember is assigned and the module is
                         // healthy and powered; otherwise the timer holds its value.
                         this.timer += Time.deltaTime;

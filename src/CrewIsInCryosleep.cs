@@ -10,7 +10,7 @@ namespace SOLRETOR
 
         private ModuleData Module => this.GetCachedComponentInParent<ModuleData>();
 
-        private CrewAssignmentSpot AssignemntSpot => this.GetCachedComponent<CrewAssignmentSpot>();
+        private CrewAssignmentSpot AssignmentSpot => this.GetCachedComponent<CrewAssignmentSpot>();
 
         private void Update()
         {
@@ -22,13 +22,13 @@ namespace SOLRETOR
             // Stays null when the spot is empty or the module is unusable, so losing power or
             // health wakes the sleeper.
             Crewmember assignedCrewmember = null;
-            var hasAssignedCrewmember = this.AssignemntSpot.assignedCrewmember != null;
+            var hasAssignedCrewmember = this.AssignmentSpot.assignedCrewmember != null;
             if (hasAssignedCrewmember)
             {
                 var hasModule = this.Module != null && this.Module.Healthy && this.Module.IsPowered;
                 if (hasModule)
                 {
-                    assignedCrewmember = this.AssignemntSpot.assignedCrewmember;
+                    assignedCrewmember = this.AssignmentSpot.assignedCrewmember;
                 }
             }
 

@@ -16,7 +16,7 @@ namespace SOLRETOR
 
         private ModuleData Module => this.GetCachedComponentInParent<ModuleData>();
 
-        private CrewAssignmentSpot AssignementSpot => this.GetCachedComponent<CrewAssignmentSpot>();
+        private CrewAssignmentSpot AssignmentSpot => this.GetCachedComponent<CrewAssignmentSpot>();
 
         private void Update()
         {
@@ -25,7 +25,7 @@ namespace SOLRETOR
 
         private void UpdateData()
         {
-            var hasAssignedCrewmember = this.AssignementSpot.assignedCrewmember != null;
+            var hasAssignedCrewmember = this.AssignmentSpot.assignedCrewmember != null;
             if (hasAssignedCrewmember)
             {
                 var hasModule = this.Module != null;
@@ -34,7 +34,7 @@ namespace SOLRETOR
                     var hasModuleReadyPoints = this.Module.HasReadyPoints && this.Module.Healthy && this.Module.IsPowered;
                     if (hasModuleReadyPoints)
                     {
-                        var crewmember = this.AssignementSpot.assignedCrewmember;
+                        var crewmember = this.AssignmentSpot.assignedCrewmember;
                         var readyPoints = this.Module.ReadyPoints;
                         readyPoints -= Time.deltaTime * crewmember.EffectiveSkillOperate * this.speedMultiplier;
                         // Clamped at zero; for example 0.3 points minus 0.5 this frame gives 0,

@@ -12,7 +12,7 @@ namespace SOLRETOR
 
         private ModuleData Module => this.GetCachedComponentInParent<ModuleData>();
 
-        private CrewAssignmentSpot AssignementSpot => this.GetCachedComponent<CrewAssignmentSpot>();
+        private CrewAssignmentSpot AssignmentSpot => this.GetCachedComponent<CrewAssignmentSpot>();
 
         private void Update()
         {
@@ -21,7 +21,7 @@ namespace SOLRETOR
 
         private void UpdateData()
         {
-            var hasAssignedCrewmember = this.AssignementSpot.assignedCrewmember != null;
+            var hasAssignedCrewmember = this.AssignmentSpot.assignedCrewmember != null;
             if (hasAssignedCrewmember)
             {
                 var hasModule = this.Module != null;
@@ -30,7 +30,7 @@ namespace SOLRETOR
                     var hasModuleHealth = this.Module.Health < this.Module.MaxHealth;
                     if (hasModuleHealth)
                     {
-                        var crewmember = this.AssignementSpot.assignedCrewmember;
+                        var crewmember = this.AssignmentSpot.assignedCrewmember;
                         var timeToRepair = this.timer >= 1.0f;
                         if (timeToRepair)
                         {

@@ -44,15 +44,15 @@ namespace SOLRETOR
                 return false;
 
             //East
-            Collider2D collW = Physics2D.OverlapPoint(transform.position + new Vector3(damageSpotRadius, 0, 0), raycastMask.value);
+            Collider2D collE = Physics2D.OverlapPoint(transform.position + new Vector3(damageSpotRadius, 0, 0), raycastMask.value);
 
-            if (collW == null)
+            if (collE == null)
                 return false;
 
             //West
-            Collider2D collE = Physics2D.OverlapPoint(transform.position + new Vector3(-damageSpotRadius, 0, 0), raycastMask.value);
+            Collider2D collW = Physics2D.OverlapPoint(transform.position + new Vector3(-damageSpotRadius, 0, 0), raycastMask.value);
 
-            if (collE == null)
+            if (collW == null)
                 return false;
             return true;
         }

@@ -408,9 +408,9 @@ namespace SOLRETOR
             return transform.TransformPoint(PixelIndexToLocalPoint(i));
         }
 
-        int WorldPointToPixelIndex(Vector2 localPos)
+        int WorldPointToPixelIndex(Vector2 worldPos)
         {
-            return LocalPointToPixelIndex(transform.InverseTransformPoint(localPos));
+            return LocalPointToPixelIndex(transform.InverseTransformPoint(worldPos));
         }
 
         public bool Save(string filePrefix)

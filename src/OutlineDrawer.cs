@@ -65,12 +65,12 @@ namespace SOLRETOR
             var camera = PerFrameCache.FindSceneCamera(cam);
             if (camera != null)
             {
-                var zoom = TransformUtil.FindUpwards<CameraController>(camera.transform);
-                if (zoom != null)
+                var cameraController = TransformUtil.FindUpwards<CameraController>(camera.transform);
+                if (cameraController != null)
                 {
                     // Maps the orthographic size to 0 at zoomMin and 1 at zoomMax, so spread rises
                     // from min to max as the camera zooms out.
-                    var camZoomLevel = (camera.orthographicSize - zoom.zoomMin) / (zoom.zoomMax - zoom.zoomMin);
+                    var camZoomLevel = (camera.orthographicSize - cameraController.zoomMin) / (cameraController.zoomMax - cameraController.zoomMin);
                     spread = Mathf.Lerp(minSpread, maxSpread, camZoomLevel);
 
                     if (adjustToScreenResolution)

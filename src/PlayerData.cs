@@ -326,7 +326,7 @@ namespace SOLRETOR
 		}
 		
 		public float GetRecentOrganicsProductionSpeed(List<ResourceProducer> list = null) {
-			return ResourceProducer.SumSpeeds(Ownership.GetOwner(), list, rc => rc.organicsProductionSpeed);
+			return ResourceProducer.SumSpeeds(Ownership.GetOwner(), list, rp => rp.organicsProductionSpeed);
 		}
 		
 		public float GetRecentExplosivesConsumptionSpeed(List<ResourceConsumer> list = null) {

@@ -361,36 +361,36 @@ public class SavegameManager : MonoBehaviour
 	}
 
 	static Dictionary<string, T> CreateDictForFsmVarType<T>(VariableType vt, NamedVariable[] nvs) {
-		Dictionary<string, T> dir = new Dictionary<string, T>();
+		Dictionary<string, T> dict = new Dictionary<string, T>();
 		foreach (NamedVariable nv in nvs) {
 			if (nv.VariableType != vt) continue;
-			if (!dir.ContainsKey(nv.Name)) {
+			if (!dict.ContainsKey(nv.Name)) {
 				// The cast unboxes, so T must match the variable's RawValue type exactly.
-				dir.Add(nv.Name, (T) nv.RawValue);
+				dict.Add(nv.Name, (T) nv.RawValue);
 			} else {
 				// The first variable with a given name wins and later ones are not saved.
 				Debug.LogError("Some Playmaker FSM has a variable with same name twice! Fix that prefab! Ignoring this for now, but savegame may contain invalid data for this var. Var name "+nv.Name+"" );
 			}
 		}
-		return dir;
+		return dict;
 	}
 	
-	static void LoadFsmVarsFromDict<T>(Dictionary<string, T> dir, VariableType vt, FsmVariables vars) {
+	static void LoadFsmVarsFromDict<T>(Dictionary<string, T> dict, VariableType vt, FsmVariables vars) {
 		NamedVariable[] nvs = vars.GetNamedVariables(vt);
 		foreach (NamedVariable nv in nvs) {
 			// Variables missing from the save keep their current values, and saved names with no
 			// matching variable are ignored.
-			if (dir.ContainsKey(nv.Name)) {
-				nv.RawValue = dir[nv.Name];
+			if (dict.ContainsKey(nv.Name)) {
+				nv.RawValue = dict[nv.Name];
 			}
 		}
 	}
-	static void LoadFsmSpriteObjectVarsFromDict(Dictionary<string, string> dir, FsmVariables vars, IPrefabFinder pf) {
+	static void LoadFsmSpriteObjectVarsFromDict(Dictionary<string, string> dict, FsmVariables vars, IPrefabFinder pf) {
 		FsmObject[] objs = vars.ObjectVariables;
 		foreach (FsmObject obj in objs) {
-			if (!dir.ContainsKey(obj.Name)) continue;
+			if (!dict.ContainsKey(obj.Name)) continue;
 			//only sprites here (currently). Sprites just need name to be found from some spritecache
-			obj.RawValue = pf.FindSpriteByName(dir[obj.Name]);
+			obj.RawValue = pf.FindSpriteByName(dict[obj.Name]);
 		}
 	}
 	#endregion

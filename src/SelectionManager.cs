@@ -23,7 +23,7 @@ namespace SOLRETOR
 		private static Collider2D[] collResults = new Collider2D[32]; // use a fixed size for result array
 
 		// sorts hovered colliders by the priority of their interactables
-		private static Comparison<Collider2D> nn = (a, b) => {
+		private static Comparison<Collider2D> byInteractablePriority = (a, b) => {
 			var ai = a != null ? a.GetComponent<MouseInteractable>() : null;
 			var bi = b != null ? b.GetComponent<MouseInteractable>() : null;
 			if( ai != null && bi != null ) {
@@ -111,7 +111,7 @@ namespace SOLRETOR
 		{
 			// Sorts the caller's list in place, so the returned list order follows target
 			// priority.
-			targets.Sort(nn);
+			targets.Sort(byInteractablePriority);
 
 			var actions = new List<MouseAction>();
 			foreach( var target in targets ) {

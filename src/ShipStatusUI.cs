@@ -21,11 +21,11 @@ namespace SOLRETOR
     {
       // With a UI camera the canvas renders through it at plane distance 0. Otherwise it keeps its
       // authored render mode.
-      var uiSlamera = PerFrameCache.FindUICamera();
-      if (uiSlamera != null)
+      var uiCamera = PerFrameCache.FindUICamera();
+      if (uiCamera != null)
       {
         canvas.renderMode = RenderMode.ScreenSpaceCamera;
-        canvas.worldCamera = uiSlamera;
+        canvas.worldCamera = uiCamera;
         canvas.planeDistance = 0;
       }
 
@@ -58,12 +58,12 @@ namespace SOLRETOR
           shieldBar.fillAmount = ship.MaxShieldPoints == 0 ? 0 : Mathf.Clamp01((float)ship.shield.ShieldPoints / (float)ship.shield.MaxShieldPoints);
         }
 
-        var wasEnabled = Mathf.Approximately(ship.transform.localScale.x, 1) && ship.Ownership.GetOwner() != Ownership.Owner.Me; // Hide inactive and own ship HUD in the INTVIEW
+        var shouldShowHud = Mathf.Approximately(ship.transform.localScale.x, 1) && ship.Ownership.GetOwner() != Ownership.Owner.Me; // Hide inactive and own ship HUD in the INTVIEW
         // The HUD is also hidden while there is no intview camera.
-        if (wasEnabled && PerFrameCache.FindSceneCamera(SceneCamera.Intview) == null) wasEnabled = false;
-        if (canvas != null && ((Component)canvas).gameObject.activeSelf != wasEnabled)
+        if (shouldShowHud && PerFrameCache.FindSceneCamera(SceneCamera.Intview) == null) shouldShowHud = false;
+        if (canvas != null && ((Component)canvas).gameObject.activeSelf != shouldShowHud)
         {
-          ((Component)canvas).gameObject.SetActive(wasEnabled);
+          ((Component)canvas).gameObject.SetActive(shouldShowHud);
         }
 
         // Assumes the parent's parent is the object that follows the ship. It is kept unrotated so

@@ -23,8 +23,8 @@ namespace SOLRETOR
 		int placeBefore = containerTransform.childCount;
 		for (int i = 0; i < containerTransform.childCount; i++)
 		{
-			Transform siblingTansform = containerTransform.GetChild(i);
-			UIElementOrder siblingOrder = siblingTansform.GetComponent<UIElementOrder>();
+			Transform siblingTransform = containerTransform.GetChild(i);
+			UIElementOrder siblingOrder = siblingTransform.GetComponent<UIElementOrder>();
 			if (siblingOrder == null) continue;
 
 			if (siblingOrder.order > childrenOrder)

@@ -107,11 +107,11 @@ namespace SOLRETOR.Space {
 			
 			float totalDelta = 0f;
 			LocateFields();
-			foreach (var fieldTransf in fieldMaterials) {
-				if (fieldTransf == null || fieldTransf.mainTexture == null) {
+			foreach (var fieldMaterial in fieldMaterials) {
+				if (fieldMaterial == null || fieldMaterial.mainTexture == null) {
 					continue;
 				}
-				var fieldTexture = fieldTransf.mainTexture as Texture2D;
+				var fieldTexture = fieldMaterial.mainTexture as Texture2D;
 				var col = SampleStarmapFieldMap(pos, fieldTexture);
 				var delta = col.r * useR + col.g * useG + col.b * useB + col.a * useA;
 				// Example: a channel value of 0.75 gives 0.5, and 0.5 gives 0, meaning no effect.

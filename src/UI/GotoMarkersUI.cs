@@ -216,8 +216,8 @@ namespace SOLRETOR.UI {
 
       float leftChall = (left - fromScreenPos.x) / (toScreenPos.x - fromScreenPos.x);
       float rightChall = (right - fromScreenPos.x) / (toScreenPos.x - fromScreenPos.x);
-      float topChall = (bottom - fromScreenPos.y) / (toScreenPos.y - fromScreenPos.y);
-      float bottomChall = (top - fromScreenPos.y) / (toScreenPos.y - fromScreenPos.y);
+      float bottomChall = (bottom - fromScreenPos.y) / (toScreenPos.y - fromScreenPos.y);
+      float topChall = (top - fromScreenPos.y) / (toScreenPos.y - fromScreenPos.y);
 
       float smallest;
       // A source outside the inset area gets no clipping: t clamps to 1 and the marker sits on the

@@ -491,20 +491,20 @@ namespace SOLRETOR.UI
 
             // Total crew consumption is summed up front so that a single "Crew consumes" header
             // can be written before the first crewmember. Individual crew lines follow, indented.
-            float crewonGeneral = cons.Sum(c => c.GetCachedComponent<Crewmember>(true) != null ?
+            float crewConsumptionTotal = cons.Sum(c => c.GetCachedComponent<Crewmember>(true) != null ?
                 getc(c) * c.consumptionMultiplier : 0) * -60;
-            bool crewonSkipped = false;
+            bool crewHeaderWritten = false;
             foreach (ResourceConsumer c in cons)
             {
                 float value = getc(c);
                 if (value != 0)
                 {
                     IHasDisplayName hdn = c.GetCachedComponent<IHasDisplayName>(true);
-                    if (hdn is Crewmember && !crewonSkipped)
+                    if (hdn is Crewmember && !crewHeaderWritten)
                     {
                         text.AppendFormat("Crew consumes {0:+0.0;-0.0;0}\n",
-                            crewonGeneral);
-                        crewonSkipped = true;
+                            crewConsumptionTotal);
+                        crewHeaderWritten = true;
                     }
                     string prefix = hdn is Crewmember ? "    " : String.Empty;
                     text.AppendFormat("{0}{1} {2:+0.00;-0.00;#}\n", prefix, hdn == null ? c.name : hdn.DisplayName,

@@ -188,7 +188,7 @@ namespace SOLRETOR.UI
 				else
 				{
 					setWeaponStatistics(item);
-					getLightSourceTimeLeft(item);
+					setReloadTimeLeft(item);
 				}
 			}
 		}
@@ -221,7 +221,7 @@ namespace SOLRETOR.UI
 			}
 		}
 
-		private void getLightSourceTimeLeft(QuickSelectItem item)
+		private void setReloadTimeLeft(QuickSelectItem item)
 		{
 			if(item.module.IsWorking == false)
 			{

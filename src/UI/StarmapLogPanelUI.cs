@@ -29,11 +29,11 @@ namespace SOLRETOR.UI
 		public Text text;
 
 		public int maxLinesToShow = 50;
-		private static LinkedList<string> lines2 = new LinkedList<string>();
+		private static LinkedList<string> lines = new LinkedList<string>();
 
 		public static void Clear()
 		{
-			lines2.Clear();
+			lines.Clear();
 			if(Instance != null)
 			{
 				Instance.UpdateTextComponent();
@@ -52,7 +52,7 @@ namespace SOLRETOR.UI
 				c = badColor;
 			}
 
-			lines2.AddLast(ColorWrap(line, c));
+			lines.AddLast(ColorWrap(line, c));
 			
 			if(Instance != null)
 			{
@@ -89,12 +89,12 @@ namespace SOLRETOR.UI
 
 		public static void WriteTo(ES2Writer w, string key)
 		{
-			w.Write(new List<string>(lines2), key);
+			w.Write(new List<string>(lines), key);
 		}
 
 		public static void ReadFrom(ES2Reader r, string key)
 		{
-			lines2 = new LinkedList<string>(r.ReadList<string>(key));
+			lines = new LinkedList<string>(r.ReadList<string>(key));
 		}
 		
 		private static string ColorWrap(string str, Color c)
@@ -114,15 +114,15 @@ namespace SOLRETOR.UI
 		/// </summary>
 		public void UpdateTextComponent()
 		{
-			while(lines2.Count > this.maxLinesToShow)
+			while(lines.Count > this.maxLinesToShow)
 			{
-				lines2.RemoveFirst();
+				lines.RemoveFirst();
 			}
 
 			StringBuilder sb = new StringBuilder();
-			int c = lines2.Count;
+			int c = lines.Count;
 			int i = 0;
-			foreach(string l in lines2)
+			foreach(string l in lines)
 			{
 				++i;
 				bool last = i == c;
