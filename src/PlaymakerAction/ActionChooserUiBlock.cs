@@ -49,8 +49,8 @@ namespace SOLRETOR.PlaymakerAction
 
             // The current mouse position is read directly, so mouseScreenPos plays no part in the
             // check.
-            var canvas_over_the_mouse = CheckIsOverUI(Input.mousePosition);
-            if (canvas_over_the_mouse)
+            var isOverUi = CheckIsOverUI(Input.mousePosition);
+            if (isOverUi)
             {
                 // Marking the command as chosen keeps the later ActionChooserItem actions from
                 // reacting to a click that landed on the interface.
@@ -71,7 +71,7 @@ namespace SOLRETOR.PlaymakerAction
 
             // The tagged canvas must carry a GraphicRaycaster; without one this call throws.
             var raycaster = canvas.GetComponent<GraphicRaycaster>();
-            var pointer_data = new PointerEventData(null) { position = mousePos };
+            var pointerData = new PointerEventData(null) { position = mousePos };
             
             // A single static list is reused across calls so that checking every frame does not
             // allocate; it is cleared before each raycast.
@@ -80,7 +80,7 @@ namespace SOLRETOR.PlaymakerAction
             else
                 uiRaycastResults.Clear();
 
-            raycaster.Raycast(pointer_data, uiRaycastResults);
+            raycaster.Raycast(pointerData, uiRaycastResults);
             return uiRaycastResults.Count > 0;
         }
         private static List<RaycastResult> uiRaycastResults;

@@ -21,16 +21,16 @@ namespace SOLRETOR.PlaymakerAction
 
             // When player data or sector stats are missing, every counter is sent as 0, except the
             // duration, which needs only the stats.
-            var res = playerData == null || sectorStats == null;
+            var dataMissing = playerData == null || sectorStats == null;
 
             var missionDuration = sectorStats == null ? 0f : sectorStats.realTimePassed;
             // Each counter is the change since the sector started: the current total minus the
             // value captured at the start of the sector.
-            var battlesSurvived = res ? 0 : playerData.battlesSurvived - sectorStats.startBattlesSurvived;
-            var shipsDestroyed = res ? 0 : playerData.shipsDestroyed - sectorStats.startShipsDestroyed;
-            var modulesFound = res ? 0 : playerData.modulesFound - sectorStats.startModulesFound;
-            var planetsVisited = res ? 0 : playerData.planetsVisited - sectorStats.startPlanetsVisited;
-            var fatePoints = res ? 0 : playerData.RepPoints - sectorStats.startRepPoints;
+            var battlesSurvived = dataMissing ? 0 : playerData.battlesSurvived - sectorStats.startBattlesSurvived;
+            var shipsDestroyed = dataMissing ? 0 : playerData.shipsDestroyed - sectorStats.startShipsDestroyed;
+            var modulesFound = dataMissing ? 0 : playerData.modulesFound - sectorStats.startModulesFound;
+            var planetsVisited = dataMissing ? 0 : playerData.planetsVisited - sectorStats.startPlanetsVisited;
+            var fatePoints = dataMissing ? 0 : playerData.RepPoints - sectorStats.startRepPoints;
 
             var eventValues = new Dictionary<string, object>();
 

@@ -79,11 +79,11 @@ namespace SOLRETOR.PlaymakerAction
 
 						// Fires on button release, not press. LeftOrRight accepts either button;
 						// the other values are cast straight to Unity's mouse button index.
-						bool eventMouseButtonDown =
+						bool eventMouseButtonUp =
 							eventMouseButton == MouseButton.LeftOrRight ? (Input.GetMouseButtonUp(0) || Input.GetMouseButtonUp(1)) :
 							Input.GetMouseButtonUp((int)eventMouseButton);
 
-						if (eventMouseButtonDown)
+						if (eventMouseButtonUp)
 						{
 							this.Fsm.Event(this.cmdEvent);
 						}
@@ -126,9 +126,9 @@ namespace SOLRETOR.PlaymakerAction
 				// The static check runs first so the "now" check only sees modules that have the
 				// relevant spots.
 				case PostCheck.IsRepairableNow: return CheckIsRepairable(c) && CheckIsRepairableNow(c);
-				// CanIsOperatableNow reads ModuleData without a null test, so it must stay behind
+				// CheckIsOperatableNow reads ModuleData without a null test, so it must stay behind
 				// CheckIsOperatable.
-				case PostCheck.IsOperatableNow: return CheckIsOperatable(c) && CanIsOperatableNow(c);
+				case PostCheck.IsOperatableNow: return CheckIsOperatable(c) && CheckIsOperatableNow(c);
 				case PostCheck.IsLockable: return CheckIsLockable(c);
 				case PostCheck.IsSuitableModuleMoveTarget: return CheckIsSuitableModuleMoveTarget(c, selectionForPostCheck);
 				case PostCheck.IsInFire: return CheckIsBurning(c, mouseScreenPos.Value);
@@ -167,7 +167,7 @@ namespace SOLRETOR.PlaymakerAction
 			return false;
 		}
 
-		private static bool CanIsOperatableNow(Collider2D c)
+		private static bool CheckIsOperatableNow(Collider2D c)
 		{
 			ModuleData md = c.GetComponent<ModuleData>();
 

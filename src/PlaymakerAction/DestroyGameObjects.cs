@@ -24,8 +24,8 @@ namespace SOLRETOR.PlaymakerAction
 
         void DoIt()
         {
-			GameObject[] ld = GameObject.FindGameObjectsWithTag(tag.Value);
-			foreach (GameObject g in ld) {
+			GameObject[] tagged = GameObject.FindGameObjectsWithTag(tag.Value);
+			foreach (GameObject g in tagged) {
                 var pass = true;
                 // With ownerCheck on, objects without an Ownership component are kept.
                 if (ownerCheck.Value)

@@ -33,8 +33,8 @@ namespace SOLRETOR.PlaymakerAction
         /// </summary>
         public static void Do(GameObject prefab)
         {
-            GameObject[] soundCnfs = GameObject.FindGameObjectsWithTag(prefab.tag);
-            foreach (GameObject individual in soundCnfs)
+            GameObject[] instances = GameObject.FindGameObjectsWithTag(prefab.tag);
+            foreach (GameObject individual in instances)
             {
                 // The marker goes on before destruction because Destroy is deferred to the end of
                 // the frame, letting other code skip objects about to disappear.

@@ -278,10 +278,10 @@ namespace SOLRETOR.PlaymakerAction
 			{
 				// The row is shown only for non-zero values, and SetActive is called only when the
 				// state actually changes.
-				bool activeZones = value != 0f;
-				if (fsmGo.Value != null && fsmGo.Value.activeSelf != activeZones)
+				bool shouldShow = value != 0f;
+				if (fsmGo.Value != null && fsmGo.Value.activeSelf != shouldShow)
 				{
-					fsmGo.Value.SetActive(activeZones);
+					fsmGo.Value.SetActive(shouldShow);
 				}
 
 				(fsmObjText.Value as Text).text = string.Format(format, value);
@@ -296,10 +296,10 @@ namespace SOLRETOR.PlaymakerAction
 		{
 			if (fsmObjText.Value != null)
 			{
-				bool activeZones = value != 0f;
-				if (fsmGo.Value != null && fsmGo.Value.activeSelf != activeZones)
+				bool shouldShow = value != 0f;
+				if (fsmGo.Value != null && fsmGo.Value.activeSelf != shouldShow)
 				{
-					fsmGo.Value.SetActive(activeZones);
+					fsmGo.Value.SetActive(shouldShow);
 				}
 
 				(fsmObjText.Value as Text).text = string.Format(format, value);
@@ -309,10 +309,10 @@ namespace SOLRETOR.PlaymakerAction
 				{
 					// An infinite bonus value is the marker for "no actual value", so the bonus
 					// text is hidden instead of printing infinity.
-					activeZones = !float.IsInfinity(bonusValue);
-					if (bonusTextComponent.gameObject.activeSelf != activeZones)
+					shouldShow = !float.IsInfinity(bonusValue);
+					if (bonusTextComponent.gameObject.activeSelf != shouldShow)
 					{
-						bonusTextComponent.gameObject.SetActive(activeZones);
+						bonusTextComponent.gameObject.SetActive(shouldShow);
 					}
 
 					bonusTextComponent.text = string.Format(bonusFormat, bonusValue);
@@ -340,10 +340,10 @@ namespace SOLRETOR.PlaymakerAction
 			{
 				// Null or empty text hides the row. The container code passes null for a resource
 				// with zero capacity.
-				bool activeZones = !string.IsNullOrEmpty(value);
-				if (fsmGo.Value != null && fsmGo.Value.activeSelf != activeZones)
+				bool shouldShow = !string.IsNullOrEmpty(value);
+				if (fsmGo.Value != null && fsmGo.Value.activeSelf != shouldShow)
 				{
-					fsmGo.Value.SetActive(activeZones);
+					fsmGo.Value.SetActive(shouldShow);
 				}
 
 				(fsmObjText.Value as Text).text = value;
@@ -505,14 +505,14 @@ namespace SOLRETOR.PlaymakerAction
 			// operator spots, with zero spots counted as one so the division never fails. Example:
 			// 120 ready points and 3 spots give 40.0.
 			var moduleReloadTime = (m.ReadyPointsPerReload / (m.operatorSpots.Length <= 0 ? 1 : m.operatorSpots.Length));
-			float moduleReloadTimeActual = m.CurrentOpsSkillSum;
+			float opsSkillSum = m.CurrentOpsSkillSum;
 			// With no operator skill the actual time is set to positive infinity. SafeUpdateField
 			// then hides the bonus text, because the difference it receives is also infinite.
-			var moduleReloadTimeActualFloat = (moduleReloadTimeActual == 0f) ? float.PositiveInfinity : (m.ReadyPointsPerReload / moduleReloadTimeActual);
-			SafeListAdd("reload time: {0:0.0} (actual {1:0.0})", moduleReloadTime, moduleReloadTimeActualFloat);
+			var moduleReloadTimeActual = (opsSkillSum == 0f) ? float.PositiveInfinity : (m.ReadyPointsPerReload / opsSkillSum);
+			SafeListAdd("reload time: {0:0.0} (actual {1:0.0})", moduleReloadTime, moduleReloadTimeActual);
 			// The bonus shown is actual minus nominal. inverseGoodBad is set because a longer
 			// reload is worse, so a positive difference turns red.
-			SafeUpdateField(moduleReloadTimeGo, moduleReloadTimeText, moduleReloadTimeBonus, moduleReloadTime, moduleReloadTimeActualFloat - moduleReloadTime, "{0:0.0}", "{0:+0.0;-0.0}", true);
+			SafeUpdateField(moduleReloadTimeGo, moduleReloadTimeText, moduleReloadTimeBonus, moduleReloadTime, moduleReloadTimeActual - moduleReloadTime, "{0:0.0}", "{0:+0.0;-0.0}", true);
 
 			// For Medbay and Cryosleep the operator spots are crew spots and are already shown by
 			// their own rows, so the operator count is left out.

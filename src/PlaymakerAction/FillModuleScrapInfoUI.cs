@@ -89,8 +89,8 @@ namespace SOLRETOR.PlaymakerAction
 				return;
 			}
 
-			var fsm = go.GetComponent<ModuleData>();
-			if (fsm == null)
+			var module = go.GetComponent<ModuleData>();
+			if (module == null)
 			{
 				Fsm.Event(noModule);
 				return;
@@ -98,23 +98,23 @@ namespace SOLRETOR.PlaymakerAction
 
 			// Each row is hidden on a zero yield, but its text is still written so it holds the
 			// current value once shown again.
-			getFuelGO.Value.SetActive(fsm.scrapGetFuel != 0);
-			(getFuelText.Value as UnityEngine.UI.Text).text = fsm.scrapGetFuel.ToString();
+			getFuelGO.Value.SetActive(module.scrapGetFuel != 0);
+			(getFuelText.Value as UnityEngine.UI.Text).text = module.scrapGetFuel.ToString();
 
-			getOrganicsGO.Value.SetActive(fsm.scrapGetOrganics != 0);
-			(getOrganicsText.Value as UnityEngine.UI.Text).text = fsm.scrapGetOrganics.ToString();
+			getOrganicsGO.Value.SetActive(module.scrapGetOrganics != 0);
+			(getOrganicsText.Value as UnityEngine.UI.Text).text = module.scrapGetOrganics.ToString();
 
-			getExplosivesGO.Value.SetActive(fsm.scrapGetExplosives != 0);
-			(getExplosivesText.Value as UnityEngine.UI.Text).text = fsm.scrapGetExplosives.ToString();
+			getExplosivesGO.Value.SetActive(module.scrapGetExplosives != 0);
+			(getExplosivesText.Value as UnityEngine.UI.Text).text = module.scrapGetExplosives.ToString();
 			
-			getExoticsGO.Value.SetActive(fsm.scrapGetExotics != 0);
-			(getExoticsText.Value as UnityEngine.UI.Text).text = fsm.scrapGetExotics.ToString();
+			getExoticsGO.Value.SetActive(module.scrapGetExotics != 0);
+			(getExoticsText.Value as UnityEngine.UI.Text).text = module.scrapGetExotics.ToString();
 
-			getSyntheticsGO.Value.SetActive(fsm.scrapGetSynthetics != 0);
-			(getSyntheticsText.Value as UnityEngine.UI.Text).text = fsm.scrapGetSynthetics.ToString();
+			getSyntheticsGO.Value.SetActive(module.scrapGetSynthetics != 0);
+			(getSyntheticsText.Value as UnityEngine.UI.Text).text = module.scrapGetSynthetics.ToString();
 
-			getMetalsGO.Value.SetActive(fsm.scrapGetMetals != 0);
-			(getMetalsText.Value as UnityEngine.UI.Text).text = fsm.scrapGetMetals.ToString();
+			getMetalsGO.Value.SetActive(module.scrapGetMetals != 0);
+			(getMetalsText.Value as UnityEngine.UI.Text).text = module.scrapGetMetals.ToString();
 
 			// The credits row is always hidden and reset to "0", whatever the module holds.
 			getCreditsGO.Value.SetActive(false);

@@ -47,11 +47,11 @@ namespace SOLRETOR.PlaymakerAction
             {
                 // There are more slots than selected crew when the selection is shorter; the
                 // remaining slots get null and are hidden.
-                var crewIdx = infoIdx < selection.Values.Length ? (GameObject)selection.Values[infoIdx] : null;
-                if (crewIdx != null)
+                var crewGo = infoIdx < selection.Values.Length ? (GameObject)selection.Values[infoIdx] : null;
+                if (crewGo != null)
                 {
                     // Every selected object must have a Crewmember component.
-                    var crewmember = crewIdx.GetComponent<Crewmember>();
+                    var crewmember = crewGo.GetComponent<Crewmember>();
                     items[infoIdx].head.sprite = crewmember.avatarHead;
                     items[infoIdx].body.sprite = crewmember.avatarBody;
                     items[infoIdx].body.color = crewmember.bodySpriteRenderer.color;

@@ -76,10 +76,10 @@ namespace SOLRETOR.PlaymakerAction
                 return;
             }
             
-            var storageShopModuleComp = selected.GetComponent<CrewUIGridElement>();
-            if (storageShopModuleComp != null && storageShopModuleComp.itemGo != null)
+            var crewComp = selected.GetComponent<CrewUIGridElement>();
+            if (crewComp != null && crewComp.itemGo != null)
             {
-                storeShopCrewPrefab.Value = storageShopModuleComp.itemGo;                               
+                storeShopCrewPrefab.Value = crewComp.itemGo;                               
             }
         }
     }

@@ -113,9 +113,9 @@ namespace SOLRETOR.PlaymakerAction
 
             // Clears the tiles left from the previous entry before rebuilding. Destroy is deferred
             // to the end of the frame, so those children still exist during this method.
-            foreach (Transform result in gridTransform)
+            foreach (Transform child in gridTransform)
             {
-                Object.Destroy(result.gameObject);
+                Object.Destroy(child.gameObject);
             }
 
             var allAvailablePerks = new List<Perk>();
@@ -319,12 +319,12 @@ namespace SOLRETOR.PlaymakerAction
             {
                 (fsmTextObj.Value as Text).text = value.ToString();
 
-                bool go = value != 0;
+                bool show = value != 0;
                 if (fsmGo != null && fsmGo.Value != null)
                 {
-                    if (fsmGo.Value.activeSelf != go)
+                    if (fsmGo.Value.activeSelf != show)
                     {
-                        fsmGo.Value.SetActive(go);
+                        fsmGo.Value.SetActive(show);
                     }
                 }
             }

@@ -241,10 +241,10 @@ namespace SOLRETOR.PlaymakerAction
                     {
                         // The POIs are stacked exactly on a random existing POI with no distance
                         // check. If no object is tagged POI, the fallback above switches to Random.
-                        var star = pois[UnityEngine.Random.Range(0, pois.Length)];
+                        var poi = pois[UnityEngine.Random.Range(0, pois.Length)];
 
-                        SetParent(placedPOIs[i], star);
-                        placedPOIs[i].transform.position = star.transform.position;
+                        SetParent(placedPOIs[i], poi);
+                        placedPOIs[i].transform.position = poi.transform.position;
                     }
 
                     break;

@@ -53,15 +53,15 @@ namespace SOLRETOR.PlaymakerAction
 
                 if (poi.nextTarget != null)
                 {
-                    Vector3 nextPosition = poi.transform.position;
+                    Vector3 currentPosition = poi.transform.position;
                     Vector3 targetPos = poi.nextTarget.position;
-                    Vector3 delta = targetPos - nextPosition;
+                    Vector3 delta = targetPos - currentPosition;
                     // This is the plain distance, not its square, so the slowdown radius is
                     // compared in world units.
-                    float dSqrMagnitude = delta.magnitude;
+                    float distance = delta.magnitude;
                     // Inside the radius the marker stops moving and turning until a new target is
                     // picked.
-                    if (dSqrMagnitude > nearTargetSlowdownRadius.Value)
+                    if (distance > nearTargetSlowdownRadius.Value)
                     {
                         Vector3 vectorToTarget = delta.normalized;
 
@@ -73,7 +73,7 @@ namespace SOLRETOR.PlaymakerAction
                         poi.transform.rotation = Quaternion.Euler(angles);
 
                         //2. Movement
-                        poi.transform.position = nextPosition + (vectorToTarget * poi.speed * Time.deltaTime);
+                        poi.transform.position = currentPosition + (vectorToTarget * poi.speed * Time.deltaTime);
                     }
                 }
             }

@@ -19,10 +19,10 @@ namespace SOLRETOR.PlaymakerAction
 			var go = Fsm.GetOwnerDefaultTarget (gameObject);
 			// Ignored when the target or its Ownership component is missing. The action still
 			// finishes.
-			var okbd = (go == null) ? null : go.GetComponent<Ownership> ();
-			if (okbd != null)
+			var ownership = (go == null) ? null : go.GetComponent<Ownership> ();
+			if (ownership != null)
 			{
-				okbd.SetOwner ((Ownership.Owner)owner.Value);
+				ownership.SetOwner ((Ownership.Owner)owner.Value);
 			}
 			
 			Finish ();

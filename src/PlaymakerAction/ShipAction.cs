@@ -49,9 +49,9 @@ namespace SOLRETOR.PlaymakerAction {
 				var pd = PerFrameCache.FindPlayerData(Ownership.Owner.Me);
 				if (pd != null) ship = pd.Ship;
 			} else {
-				var ownerTransform = Fsm.GetOwnerDefaultTarget(gameObject);
-				if (ownerTransform != null) {
-					ship = ownerTransform.GetComponent<Ship>();
+				var ownerGo = Fsm.GetOwnerDefaultTarget(gameObject);
+				if (ownerGo != null) {
+					ship = ownerGo.GetComponent<Ship>();
 				}
 			}
 			if(ship == null) return;

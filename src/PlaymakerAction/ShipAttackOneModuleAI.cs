@@ -38,8 +38,8 @@ namespace SOLRETOR.PlaymakerAction {
 			// With a zero or negative delay, every module gets the command at once. Otherwise
 			// OnUpdate sends one command per delay period.
 			if (target != null && delayBetweenCommands.Value <= 0) {
-				foreach(var weapon in sourceModules) {
-					GiveAttackCmd(weapon, target);
+				foreach(var module in sourceModules) {
+					GiveAttackCmd(module, target);
 				}
 			}
 			

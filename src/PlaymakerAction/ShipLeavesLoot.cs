@@ -71,11 +71,11 @@ namespace SOLRETOR.PlaymakerAction {
 					
 					return true;
 				});
-				var idx = moduleCounts.intValues;
+				var counts = moduleCounts.intValues;
 				// Listing a count several times raises its chance. For example, {0,0,1} gives one
 				// module one time in three. The result is capped at the number of modules
 				// available.
-				moduleCount = idx.Length > 0 ? idx[Random.Range(0, idx.Length)] : 0;
+				moduleCount = counts.Length > 0 ? counts[Random.Range(0, counts.Length)] : 0;
 				moduleCount = Mathf.Clamp(moduleCount, 0, modules.Count);
 			}
 			
@@ -132,7 +132,7 @@ namespace SOLRETOR.PlaymakerAction {
 						continue;
 					}
 					
-					DetatchModule(module);
+					DetachModule(module);
 					
 					storeGoList.Add(module.gameObject);
 				}
@@ -143,7 +143,7 @@ namespace SOLRETOR.PlaymakerAction {
 			}
 		}
 		
-		static void DetatchModule(ModuleData module) {
+		static void DetachModule(ModuleData module) {
 			// Crew assignments are cleared before the module is stopped and unparented, so no
 			// crewmember keeps a link to a module that has left the ship.
 			foreach(var spot in module.operatorSpots) spot.assignedCrewmember = null;

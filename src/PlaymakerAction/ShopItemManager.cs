@@ -134,12 +134,12 @@ namespace SOLRETOR.PlaymakerAction
     {
       // Storage is looked up on the click itself so a container filled since the last update is
       // not used.
-      var hull = FindNotFullStorage();
+      var storage = FindNotFullStorage();
       var shopGo = Fsm.GetOwnerDefaultTarget(shop);
       var sho = shopGo != null ? shopGo.GetComponent<Space.Shop>() : null;
       var playerData = PerFrameCache.FindPlayerData((Ownership.Owner)buyer.Value);
       // The purchase is skipped entirely without free storage, so no credits are taken.
-      if (storeSelectedItem.Value == null || sho == null || playerData == null || hull == null)
+      if (storeSelectedItem.Value == null || sho == null || playerData == null || storage == null)
         return;
       
       var item = storeSelectedItem.Value.GetComponent<Buyable>();
@@ -165,7 +165,7 @@ namespace SOLRETOR.PlaymakerAction
         // storage ui (new module count!) only if it's a module
         if (item is BuyableModule)
         {
-          hull.Storage.AddToStorage(item.gameObject);
+          storage.Storage.AddToStorage(item.gameObject);
         
           // our best chance to refresh storage panels are when it's in sync with this shop panel
           CreateIfNeeded.Do(storageUIPrefab.Value);

@@ -211,14 +211,14 @@ namespace SOLRETOR.PlaymakerAction {
 			var img = shipTankFillImage.Value as Image;
 			// Tank displays preview the result: the ship gains what the shop loses, with negative
 			// amounts meaning a sale.
-			int usefulVar = rtm.buyerResource + transactionAmount;
-			img.fillAmount = usefulVar / (float)rtm.buyerResourceMax;
-			(shipTankFillText.Value as Text).text = usefulVar.ToString();
+			int amountAfter = rtm.buyerResource + transactionAmount;
+			img.fillAmount = amountAfter / (float)rtm.buyerResourceMax;
+			(shipTankFillText.Value as Text).text = amountAfter.ToString();
 			
 			img = shopTankFillImage.Value as Image;
-			usefulVar = rtm.shopResource - transactionAmount;
-			img.fillAmount = usefulVar / (float)rtm.shopResourceMax;
-			(shopTankFillText.Value as Text).text = usefulVar.ToString();
+			amountAfter = rtm.shopResource - transactionAmount;
+			img.fillAmount = amountAfter / (float)rtm.shopResourceMax;
+			(shopTankFillText.Value as Text).text = amountAfter.ToString();
 			
 			if (confirmContainer.Value != null)
 			{

@@ -120,17 +120,17 @@ namespace SOLRETOR.PlaymakerAction
 			float min;
 			// First looks for a module that can warp right now; failing that, it looks for any
 			// module at all, to show the cost and explain why it cannot jump yet.
-			var noouts = TakeResourcesToWarp.FindCheapestWarpModule(
+			var worksNow = TakeResourcesToWarp.FindCheapestWarpModule(
 				owner, pos0, pos1, TakeResourcesToWarp.Require.CanWarpNow, out min);
 			
-			if (noouts != null) {
-				cheapest = noouts;
+			if (worksNow != null) {
+				cheapest = worksNow;
 				cost = string.Format("{0:0} (max {1:0} jumps remaining)", 
 				                     Mathf.CeilToInt(min),
 				                     Mathf.FloorToInt(playerData.Fuel.Total / min));
 				
 				if (loadBarGroup.Value != null) {
-					this.UpdateWarpLoadBar(noouts);
+					this.UpdateWarpLoadBar(worksNow);
 				}
 				
 			} else {
