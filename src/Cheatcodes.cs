@@ -178,8 +178,7 @@ namespace SOLRETOR
 
 			if (closest != null)
 			{
-				StarmapShip newShip = PerFrameCache.FindStarmapShip(Ownership.Owner.Me);
-				newShip.transform.position = closest.transform.position;
+				ship.transform.position = closest.transform.position;
 				Debug.Log("Cheat. Jumped to " + closest);
 			}
 			else

@@ -144,10 +144,9 @@ namespace SOLRETOR
 		{
 			if(leakTimer >= 1)
 			{
-				int savedResource = resource;
-				if (savedResource > 0)
+				if (resource > 0)
 				{
-					resource = savedResource - 1;
+					resource -= 1;
 					// The leak is only logged as a reason; it changes the container directly, not
 					// through PlayerResource.
 					if (playerResource != null) playerResource.changeReasons.Add(leakDisplayReason);

@@ -399,8 +399,7 @@ namespace SOLRETOR
             // outside the grid.
             int rx = Mathf.Clamp(Mathf.RoundToInt(gx), 0, gridWidth - 1);
             int ry = Mathf.Clamp(Mathf.RoundToInt(gy), 0, gridHeight - 1);
-            var result = rx + ry * gridWidth;
-            return result;
+            return rx + ry * gridWidth;
         }
 
         Vector2 PixelIndexToWorldPoint(int i)

@@ -93,7 +93,7 @@ namespace SOLRETOR
                 foreach (var poolItem in extraCrew)
                 {
                     var cmGo = poolItem.TakeRandomPrefab();
-                    var inst = Object.Instantiate(cmGo) as GameObject;
+                    var inst = Object.Instantiate(cmGo);
                     var buyableCrew = inst.GetComponent<BuyableCrewmember>();
                     buyableCrew.AssignToShip(pd.Ship);
                 }

@@ -342,8 +342,7 @@ public class SavegameManager : MonoBehaviour
 				comps[i] = comp.Substring(0, MAX_FILENAME_LENGTH-8) + comp.GetHashCode().ToString("x8");
 			}
 		}
-		string newPath =  string.Join("/", comps);
-		return newPath;
+		return string.Join("/", comps);
 	}
 
 	// Derives Prefab name from some instantiated GameObject. Strip any " (auto)" and "(CLone)"

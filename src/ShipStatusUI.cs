@@ -61,9 +61,9 @@ namespace SOLRETOR
         var shouldShowHud = Mathf.Approximately(ship.transform.localScale.x, 1) && ship.Ownership.GetOwner() != Ownership.Owner.Me; // Hide inactive and own ship HUD in the INTVIEW
         // The HUD is also hidden while there is no intview camera.
         if (shouldShowHud && PerFrameCache.FindSceneCamera(SceneCamera.Intview) == null) shouldShowHud = false;
-        if (canvas != null && ((Component)canvas).gameObject.activeSelf != shouldShowHud)
+        if (canvas != null && canvas.gameObject.activeSelf != shouldShowHud)
         {
-          ((Component)canvas).gameObject.SetActive(shouldShowHud);
+          canvas.gameObject.SetActive(shouldShowHud);
         }
 
         // Assumes the parent's parent is the object that follows the ship. It is kept unrotated so

@@ -24,7 +24,7 @@ namespace SOLRETOR.PlaymakerAction {
 			// Finishing first has no effect on the loop below; all the work still runs in this
 			// same call.
 			Finish();
-			foreach (var mod in (object[])modules.Values) {
+			foreach (var mod in modules.Values) {
 				var go = mod as GameObject;
 				if (go != null) {
 					var how = (How)this.how.Value;

@@ -28,7 +28,7 @@ namespace SOLRETOR.PlaymakerAction {
                 return;
             }
             // Entries that are null or carry no Perk are skipped.
-            foreach (GameObject perkProto in (object[])perkPrefabs.Values) {
+            foreach (GameObject perkProto in perkPrefabs.Values) {
                 if (perkProto != null) {
                     var perk = perkProto.GetComponent<Perk>();
                     if (perk != null) {

@@ -14,7 +14,7 @@ namespace SOLRETOR.PlaymakerAction
         {
             // The cameras are captured once on enter; cameras created during loading are not
             // touched.
-            allCameras = Object.FindObjectsOfType<Camera>() as Camera[];
+            allCameras = Object.FindObjectsOfType<Camera>();
 
             foreach (Camera c in allCameras)
             {

@@ -118,13 +118,9 @@ namespace SOLRETOR.PlaymakerAction
                 storeRepairTime.Value = module.CalculateRepairTime();
             }
 
-            var isPowered = module.EnoughPower;
-            storeIsPowered.Value = isPowered;
-            var hasEnoughOps = module.EnoughOps;
-            storeEnoughOps.Value = hasEnoughOps;
-            var enoughAmmo = module.EnoughExplosives;
-            storeEnoughAmmo.Value = enoughAmmo;
-            var healthy = module.Healthy;
+            storeIsPowered.Value = module.EnoughPower;
+            storeEnoughOps.Value = module.EnoughOps;
+            storeEnoughAmmo.Value = module.EnoughExplosives;
             storeHealthy.Value = module.Healthy;
             if (!storeStatusString.IsNone)
             {

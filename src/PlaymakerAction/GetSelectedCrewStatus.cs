@@ -48,7 +48,7 @@ namespace SOLRETOR.PlaymakerAction
                 return;
             
             // Objects without a Crewmember leave every output unchanged.
-            var cr = selectedGo.GetComponent<Crewmember>() as Crewmember;
+            var cr = selectedGo.GetComponent<Crewmember>();
             if (cr != null)
             {
                 storeHealthStr.Value = string.Format("{0}/{1}", cr.health, cr.maxHealth);

@@ -41,14 +41,14 @@ namespace SOLRETOR.PlaymakerAction
                 return;
             }
             
-            var mo = go.GetComponent<ModuleData>() as ModuleData;
+            var mo = go.GetComponent<ModuleData>();
             if (mo != null)
             {
                 storeHealth.Value = mo.health;
                 return;
             }
 
-            var cr = go.GetComponent<Crewmember>() as Crewmember;
+            var cr = go.GetComponent<Crewmember>();
             if (cr != null)
             {
                 storeHealth.Value = cr.health;
@@ -56,7 +56,7 @@ namespace SOLRETOR.PlaymakerAction
             }
 
             // When none of the three components is present, storeHealth keeps its earlier value.
-            var door = go.GetComponent<Door>() as Door;
+            var door = go.GetComponent<Door>();
             if (door != null)
             {
                 storeHealth.Value = door.Health;

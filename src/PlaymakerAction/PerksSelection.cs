@@ -156,7 +156,7 @@ namespace SOLRETOR.PlaymakerAction
             foreach (var perk in allAvailablePerks)
             {
                 var guiElement =
-                    Object.Instantiate(gridItemProto.Value as PerkUIGridElement, gridTransform) as PerkUIGridElement;
+                    Object.Instantiate(gridItemProto.Value as PerkUIGridElement, gridTransform);
                 // The prototype may be kept inactive in the scene, so each clone is switched on
                 // explicitly.
                 guiElement.gameObject.SetActive(true);

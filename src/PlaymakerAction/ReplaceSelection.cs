@@ -33,7 +33,7 @@ namespace SOLRETOR.PlaymakerAction
             object[] objectsToSelect = (!selectMultiple.IsNone && selectMultiple.Values != null) ? selectMultiple.Values : new object[] { selectOne.Value };
 
             //1. Deselect previously selected
-            var previouslySelected = (object[])selection.Values;
+            var previouslySelected = selection.Values;
             foreach (var prevSelected in previouslySelected)
             {
                 var go = prevSelected as GameObject;

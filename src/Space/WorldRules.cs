@@ -69,9 +69,7 @@ namespace SOLRETOR.Space {
 
 			// The red channel drives asteroid density.
 			var r = CombineFieldEffects(pos, baseValue, asteroidHitChanceCombinerOp, asteroidHitChanceScaler, useR: 1, useG: 0, useB: 0, useA: 0);
-			var final = totalMass + r;
-
-			return final;
+			return totalMass + r;
 		}
 
 		[SerializeField]
@@ -146,9 +144,7 @@ namespace SOLRETOR.Space {
 			var x = (pos.x + fieldTexture.width * 0.5f) / fieldTexture.width;
 			var y = (pos.y + fieldTexture.height * 0.5f) / fieldTexture.height;
 
-			var res = fieldTexture.GetPixelBilinear(x, y);
-
-			return res;
+			return fieldTexture.GetPixelBilinear(x, y);
 		}
 
 		#endregion Effect combiners

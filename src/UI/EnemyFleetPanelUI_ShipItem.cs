@@ -67,7 +67,7 @@ namespace SOLRETOR.UI
 		void Start () 
 		{
 			rt = transform as RectTransform;
-			localOffsetRt = localOffset.transform as RectTransform;
+			localOffsetRt = localOffset;
 		}
 
 		void Update () 
