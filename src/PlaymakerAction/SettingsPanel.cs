@@ -55,7 +55,7 @@ namespace SOLRETOR.PlaymakerAction {
 			ui.revertUILayoutButton.onClick.AddListener(RevertUILayout);
 			ui.revertHelpButton.onClick.AddListener(RevertHelp);
 			
-			ui.revertUILayoutButton.interactable = ES2.Exists("ui layout.txt");
+			ui.revertUILayoutButton.interactable = ES2.Exists(DragHandle.SAVE_PATH);
 		}
 		
 		
@@ -88,7 +88,7 @@ namespace SOLRETOR.PlaymakerAction {
 		/// handle is also reset now. The button stays disabled until a layout file exists again.
 		/// </summary>
 		private void RevertUILayout() {
-			if (ES2.Exists("ui layout.txt")) ES2.Delete("ui layout.txt");
+			if (ES2.Exists(DragHandle.SAVE_PATH)) ES2.Delete(DragHandle.SAVE_PATH);
 			var handles = GameObject.FindObjectsOfType<DragHandle>();
 			foreach(DragHandle handle in handles) {
 				handle.RevertPosition();
