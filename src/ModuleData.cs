@@ -302,9 +302,9 @@ namespace SOLRETOR {
 			if (inStorageVisualizer != null)
 				inStorageVisualizer.gameObject.SetActive(true);
 
-			var er = GetCachedComponent<ShipPartHoverAndSelect>(true);
-			if (er != null)
-				er.enabled = false;
+			var hoverAndSelect = GetCachedComponent<ShipPartHoverAndSelect>(true);
+			if (hoverAndSelect != null)
+				hoverAndSelect.enabled = false;
 
 			var sc = GetCachedComponent<SelfCombustible>(false);
 			if (sc != null)
@@ -345,9 +345,9 @@ namespace SOLRETOR {
 			if (inStorageVisualizer != null)
 				inStorageVisualizer.gameObject.SetActive(false);
 
-			var er = GetCachedComponent<ShipPartHoverAndSelect>(true);
-			if (er != null)
-				er.enabled = true;
+			var hoverAndSelect = GetCachedComponent<ShipPartHoverAndSelect>(true);
+			if (hoverAndSelect != null)
+				hoverAndSelect.enabled = true;
 
 			var sc = GetCachedComponent<SelfCombustible>(false);
 			if (sc != null)

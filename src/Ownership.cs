@@ -35,13 +35,13 @@ namespace SOLRETOR
                 return owner;
             }
 
-            var inherit = this.GetCachedComponentInParent<Ownership>(false);
-            if (inherit == null)
+            var parentOwnership = this.GetCachedComponentInParent<Ownership>(false);
+            if (parentOwnership == null)
             {
                 return Owner.None;
             }
 
-            return inherit.GetOwner();
+            return parentOwnership.GetOwner();
         }
 
         public void SetOwner(Owner owner)

@@ -43,11 +43,11 @@ namespace SOLRETOR.PlaymakerAction
             // lacking either are skipped.
             foreach (GameObject go in targets.Values)
             {
-                var pmakers = go.GetComponent<PlayMakerFSM>();
-                if (pmakers == null)
+                var fsm = go.GetComponent<PlayMakerFSM>();
+                if (fsm == null)
                     continue;
 
-                var chance = pmakers.FsmVariables.FindFsmFloat(fsmChanceFloatVarName.Value);
+                var chance = fsm.FsmVariables.FindFsmFloat(fsmChanceFloatVarName.Value);
                 if (chance != null)
                 {
                     var r = UnityEngine.Random.value;

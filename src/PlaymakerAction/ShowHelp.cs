@@ -64,20 +64,20 @@ namespace SOLRETOR.PlaymakerAction {
 		private static bool ReadPageShownBefore(string page)
 		{
 			// Each page gets its own tag in the same Easy Save file.
-			var dir = "help.txt?tag=" + page;
+			var path = "help.txt?tag=" + page;
 			
-			if (!ES2.Exists(dir)) {
+			if (!ES2.Exists(path)) {
 				return false;
 			} else {
-				return ES2.Load<bool>(dir);
+				return ES2.Load<bool>(path);
 			}
 		}
 		
 		private static void WritePageShownBefore(string page)
 		{
-			var dir = "help.txt?tag=" + page;
+			var path = "help.txt?tag=" + page;
 			
-			ES2.Save(true, dir);
+			ES2.Save(true, path);
 		}
 	}
 }

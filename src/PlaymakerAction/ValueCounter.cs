@@ -74,8 +74,8 @@ namespace SOLRETOR.PlaymakerAction
                 // it effectively never finishes.
                 myDuration = 1000 * 1000 * 1000;
             }
-            float deltaTime = (realtime.Value ? Time.unscaledDeltaTime : Time.deltaTime) / myDuration;
-            normalizedValue += deltaTime;
+            float normalizedStep = (realtime.Value ? Time.unscaledDeltaTime : Time.deltaTime) / myDuration;
+            normalizedValue += normalizedStep;
 
             // Lerp clamps its parameter, so overshooting past 1 on the last frame still stores
             // exactly toValue.
