@@ -206,7 +206,7 @@ namespace SOLRETOR.PlaymakerAction
 		{
 			if (cheapestWorkingWarp != null) {
 				var loadBarGroup = this.loadBarGroup.Value;
-				if (loadBarGroup != null && !loadBarGroup.activeSelf) {
+				if (!loadBarGroup.activeSelf) {
 					loadBarGroup.SetActive(true);
 				}
 				
