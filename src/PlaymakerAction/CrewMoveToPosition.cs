@@ -75,9 +75,8 @@ namespace SOLRETOR.PlaymakerAction
             {
                 // Every crew member except the mover is included, so its own earlier goal does
                 // not mark the spot as taken.
-                List<Crewmember> crews = new List<Crewmember>(PerFrameCache.FindCrewmembers((c) => true));
-                crews.RemoveAll((c) => c.NavAgent == navAgent);
-                dest = AvoidOtherCrew(dest, crews, navAgent.polyNav);
+                IList<Crewmember> crews = PerFrameCache.FindCrewmembers((c) => c.NavAgent != navAgent);
+                dest = AvoidOtherCrew(dest, crews as List<Crewmember>, navAgent.polyNav);
             }
 
             navAgent.SetDestination(dest, Callback);
