@@ -77,7 +77,7 @@ namespace SOLRETOR {
 				break; }
 			// Shows when any ticked condition is currently not met, e.g. "broken" ticked and the
 			// module healthy.
-			case VisualizeIf.AnyConditionTrue:
+			case VisualizeIf.AnyConditionFalse:
 				cond = false;
 				if (broken && mod.Healthy)
 					cond = true;
@@ -96,7 +96,7 @@ namespace SOLRETOR {
 				break;
 			// Shows when any ticked problem is present, e.g. "broken" ticked and the module
 			// damaged.
-			case VisualizeIf.AnyConditionFalse:
+			case VisualizeIf.AnyConditionTrue:
 				cond = false;
 				if (broken && !mod.Healthy)
 					cond = true;

@@ -294,7 +294,7 @@ namespace SOLRETOR.Tests {
 			m.powerConsumed = 1;
 			var icons = W<StatusIconsAndBar>(m.transform, "icons");
 			var any = W<ModuleStatusVisualizer>(m.transform, "any");
-			any.visualizeIf = ModuleStatusVisualizer.VisualizeIf.AnyConditionFalse;
+			any.visualizeIf = ModuleStatusVisualizer.VisualizeIf.AnyConditionTrue;
 			any.broken = any.notEnoughOperators = true;
 			var all = C<ModuleStatusVisualizer>(m.transform, "all");
 			all.visualizeIf = ModuleStatusVisualizer.VisualizeIf.AllConditionsTrue;
