@@ -358,6 +358,7 @@ namespace SOLRETOR.Tests {
 		public void SaveIsRefusedForWhatCannotBeSavedAndAFailedGlobalLoadStillGoesOn() {
 			Scene();
 			var s = UnityEngine.Object.Instantiate(ship);
+			Spawn(tank, s.transform.Find("Modules"));
 			Assert.Equal("Refused", SaveWith(new GameObject("Rock"), "rock"));
 			Assert.Equal("Refused", SaveWith(s, ""));
 			Assert.Equal("Saved", SaveWith(s, "ship"));
@@ -365,6 +366,7 @@ namespace SOLRETOR.Tests {
 			File.Delete(Path.Combine(Application.persistentDataPath, "ship.txt"));
 			Assert.Equal("Refused", SaveWith(s, "ship"));
 			Assert.False(ES2.Exists("ship.txt"));
+			Assert.True(ES2.Exists("ship/Modules/Fuel tank(Clone).txt")); // the refused save keeps what the last one stored
 
 			var load = FsmBuilder.Add(new GameObject("Game scene"), "Main")
 				.State("Load", new SavegameActions { action = SavegameActions.Action.LoadAndLinkGlobalVars, done = FsmEvent.GetFsmEvent("done") })

@@ -28,9 +28,9 @@ namespace SOLRETOR.PlaymakerAction
 			var primary = go != null
 			              ? go.GetComponent(typeof(IPrimaryLoadSave)) as IPrimaryLoadSave
 			              : null;
-			// Both a missing IPrimaryLoadSave component and an empty key are reported as
-			// notSavable.
-			if (primary == null || string.IsNullOrEmpty(savegameKey.Value)) {
+			// A missing IPrimaryLoadSave component, one that is not saveable and an empty key are
+			// reported as notSavable, before anything stored under the key is cleared.
+			if (primary == null || !primary.IsSaveable || string.IsNullOrEmpty(savegameKey.Value)) {
 				Fsm.Event(notSavable);
 				return;
 			}
