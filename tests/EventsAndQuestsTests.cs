@@ -187,6 +187,11 @@ namespace SOLRETOR.Tests {
 			Assert.Equal("no ship", Run(update, "no data", "no ship").ActiveStateName);
 			Assert.Equal(5, enemy.Credits);
 			Assert.Equal(0, player.Credits);
+			// The enemy's crew change takes the enemy's crewman, not mine.
+			var enemyCrewman = GameObject.Instantiate(prefab);
+			enemyCrewman.GetComponent<Ownership>().SetOwner(Owner.Enemy);
+			Run(new UpdatePlayerData { onEnter = true, ownership = Owner.Enemy, crewOp = Op.SetToZero });
+			Assert.True(enemyCrewman == null && Crewmen() == 1);
 		}
 
 		[Fact]

@@ -228,9 +228,9 @@ namespace SOLRETOR.PlaymakerAction
 
 		/// <summary>
 		/// Positive delta spawns that many random prefabs from the pool; negative delta destroys
-		/// that many crewmembers owned by Me, whatever owner the action targets.
+		/// that many crewmembers of the given owner.
 		/// </summary>
-		static void UpdateCrewCount(int delta, FsmArray crewmemberPool, Ship ship, Ship.TaskArea spawnArea, Ship.TaskArea moveToArea)
+		static void UpdateCrewCount(int delta, FsmArray crewmemberPool, Ship ship, Ship.TaskArea spawnArea, Ship.TaskArea moveToArea, Ownership.Owner owner)
 		{
 			for (; delta > 0; delta--)
 			{
@@ -259,7 +259,7 @@ namespace SOLRETOR.PlaymakerAction
 				for (int i = 0; i < crewmembers.Length; i++)
 				{
 					var g = crewmembers[i];
-					if (g != null && g.GetComponent<Ownership>().GetOwner() == Ownership.Owner.Me)
+					if (g != null && g.GetComponent<Ownership>().GetOwner() == owner)
 					{
 						crewmember = g;
 						crewmembers[i] = null;
@@ -375,27 +375,27 @@ namespace SOLRETOR.PlaymakerAction
 				case Operation.SetToZero:
 					// All absolute targets are turned into a delta from the current crew count
 					// before spawning or destroying.
-					UpdateCrewCount(-pd.CrewCount, crewmemberPool, pd.Ship, spawnArea, moveToArea);
+					UpdateCrewCount(-pd.CrewCount, crewmemberPool, pd.Ship, spawnArea, moveToArea, pd.Ownership.GetOwner());
 					break;
 				case Operation.SetToValue:
-					UpdateCrewCount(crewValue - pd.CrewCount, crewmemberPool, pd.Ship, spawnArea, moveToArea);
+					UpdateCrewCount(crewValue - pd.CrewCount, crewmemberPool, pd.Ship, spawnArea, moveToArea, pd.Ownership.GetOwner());
 					break;
 				case Operation.AddValue:
 				case Operation.IncrementByOne:
 					// Target count is clamped to 0..MAX_CREW_SAFETY_LIMIT, e.g. 3 crew plus -10
 					// gives a delta of -3.
 					var crewCount = Mathf.Clamp(pd.CrewCount + (crewOp == Operation.AddValue ? crewValue : 1), 0, PlayerData.MAX_CREW_SAFETY_LIMIT);
-					UpdateCrewCount(crewCount - pd.CrewCount, crewmemberPool, pd.Ship, spawnArea, moveToArea);
+					UpdateCrewCount(crewCount - pd.CrewCount, crewmemberPool, pd.Ship, spawnArea, moveToArea, pd.Ownership.GetOwner());
 					break;
 				case Operation.SubValue:
 				case Operation.SubValueButNo0:
 					var crewCount2 = Mathf.Clamp(pd.CrewCount - crewValue, (crewOp == Operation.SubValueButNo0) ? 1 : 0, PlayerData.MAX_CREW_SAFETY_LIMIT);
-					UpdateCrewCount(crewCount2 - pd.CrewCount, crewmemberPool, pd.Ship, spawnArea, moveToArea);
+					UpdateCrewCount(crewCount2 - pd.CrewCount, crewmemberPool, pd.Ship, spawnArea, moveToArea, pd.Ownership.GetOwner());
 					break;
 				case Operation.SetToPercentage:
 				case Operation.SetToPercentageIndividually:
 					var crewCount3 = Mathf.Clamp(pd.CrewCount * Mathf.Max(crewValue, 0) / 100, 0, PlayerData.MAX_CREW_SAFETY_LIMIT);
-					UpdateCrewCount(crewCount3 - pd.CrewCount, crewmemberPool, pd.Ship, spawnArea, moveToArea);
+					UpdateCrewCount(crewCount3 - pd.CrewCount, crewmemberPool, pd.Ship, spawnArea, moveToArea, pd.Ownership.GetOwner());
 					break;
 				case Operation.SetToPercentageFromMax:
 				case Operation.SetToPercentageFromMaxIndividually:
